@@ -4,13 +4,14 @@ using System.Collections;
 using MMO.Client.Unity;
 using MMO.Client.Unity.Operations;
 using MMO.Client.Unity.Reseption;
+using Reseption;
 using MMO.Common;
 using MMO.Common.NetData;
 using MMO.Common.Operations;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using Core = MMO.Client.Unity.Core;
+using Core;
 using Group = MMO.Client.Unity.Reseption.Group;
 
 #endregion
@@ -114,7 +115,7 @@ namespace UI
             if (RcClient.Instance.Rc.Group != null)
             {
                 Lobby.SelectedVehicle = SelectedVehicle;
-                foreach (Group.MemberInfo member in RcClient.Instance.Rc.Group.Members)
+                foreach (MMO.Client.Unity.Reseption.Group.MemberInfo member in RcClient.Instance.Rc.Group.Members)
                 {
                     if (member != null && member.accountId == RcClient.Instance.Rc.AccountId)
                     {
@@ -169,7 +170,7 @@ namespace UI
             else
             {
                 bool bMaster = false;
-                Group.MemberInfo[] vMembers = RcClient.Instance.Rc.Group.Members;
+                MMO.Client.Unity.Reseption.Group.MemberInfo[] vMembers = RcClient.Instance.Rc.Group.Members;
                 if (vMembers[0].accountId == RcClient.Instance.Rc.AccountId)
                 {
                     bMaster = true;
@@ -182,7 +183,7 @@ namespace UI
 
                 int iGroupMemebers = 0;
                 bool bWait = false;
-                foreach (Group.MemberInfo member in vMembers)
+                foreach (MMO.Client.Unity.Reseption.Group.MemberInfo member in vMembers)
                 {
                     if (member == null)
                     {

@@ -9,6 +9,7 @@ using System.Collections;
 
 using MMO.Client.Unity.Operations;
 using MMO.Client.Unity.Reseption;
+using Reseption;
 using MMO.Common;
 
 using UnityEngine;
@@ -91,7 +92,7 @@ namespace UI
                     "Gift",
                     h.Response.m_iGolds - RcClient.Instance.Rc.Golds);
                 Debug.Log("Gift gold:" + h.Response.m_iGolds);
-                MMO.Client.Unity.Core.Game.Instance.Gift = h.Response.m_iGolds;
+                Core.Game.Instance.Gift = h.Response.m_iGolds;
             }
         }
     }

@@ -11,6 +11,7 @@ using System.Linq;
 using MMO.Client.Unity;
 using MMO.Client.Unity.Operations;
 using MMO.Client.Unity.Reseption;
+using Reseption;
 using MMO.Common;
 using UnityEngine;
 using UnityEngine.UI;

@@ -155,6 +155,8 @@ namespace UnityEngine
         public static GameObject Find(string name) =>
             Host.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
+        public static GameObject[] FindGameObjectsWithTag(string t) =>
+            Host.Objects.Where(g => g.tag == t && g.activeInHierarchy).ToArray();
 
         internal GameObject CloneTree(Dictionary<Object, Object> map)
         {
@@ -195,6 +197,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public bool CompareTag(string t) => tag == t;
+        public static GameObject[] FindGameObjectsWithTag(string t) =>
+            Host.Objects.Where(g => g.tag == t && g.activeInHierarchy).ToArray();
 
         /// <summary>Copies the serialized state: references into the cloned hierarchy point at the copies.</summary>
         internal virtual void CopyFieldsFrom(Component src, Dictionary<Object, Object> map)

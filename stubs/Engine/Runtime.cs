@@ -150,6 +150,8 @@ namespace UnityEngine
     public static class Resources
     {
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+        /// <summary>Components of the type on every scene object, active or not.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() => Host.Objects.SelectMany(g => g.GetComponents<T>()).ToArray();
     }
 
     /// <summary>A GET request to the address, answered in the background; isDone turns true when it ends.</summary>
@@ -178,6 +180,17 @@ namespace UnityEngine
             });
         }
         public void Dispose() { }
+    }
+
+    public static class AudioListener
+    {
+        public static float volume = 1f;
+    }
+
+    public static class QualitySettings
+    {
+        public static int Level { get; private set; } = 2;
+        public static void SetQualityLevel(int index) => Level = index;
     }
 
     public static class RenderSettings
@@ -291,4 +304,8 @@ namespace UnityEngine.SceneManagement
     }
 }
 
-namespace UnityEngine.SocialPlatforms { }
+namespace UnityEngine.SocialPlatforms
+{
+    /// <summary>The game-services platform; none is signed in here.</summary>
+    public interface ISocialPlatform { }
+}

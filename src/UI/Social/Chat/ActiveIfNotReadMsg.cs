@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using Reseption = MMO.Client.Unity.Reseption;
 
 namespace UI.Social.Chat
 {

@@ -6,6 +6,7 @@
 #region
 
 using MMO.Client.Unity.Reseption;
+using Reseption;
 using UnityEngine;
 using UnityEngine.UI;
 

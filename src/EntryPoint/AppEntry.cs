@@ -1,0 +1,36 @@
+/*
+ * The application's entry object. It owns the reception client for the whole run, pumps it
+ * every frame, and is the one place that destroys game objects: a pooled object is handed back
+ * to its pool instead.
+ */
+using Reseption;
+using UnityEngine;
+
+namespace EntryPoint
+{
+    public class AppEntry : MonoBehaviour
+    {
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        void Update()
+        {
+            RcClient.Instance.OnUpdate();
+            if (Core.Game.Instance.NetGame != null)
+                Core.Game.Instance.NetGame.Update();
+        }
+
+        public static void DestroyGameObject(GameObject go, float delay = 0f)
+        {
+            if (go == null)
+                return;
+            var pooled = go.GetComponent<Utils.ObjectInPool>();
+            if (pooled != null)
+                pooled.SetNoUse(delay);
+            else
+                Destroy(go, delay);
+        }
+    }
+}
