@@ -13,6 +13,8 @@ namespace EntryPoint
         void Awake()
         {
             DontDestroyOnLoad(gameObject);
+            // The language chosen in the options is saved by LocalizedText; the program starts in it.
+            UI.LocalizedText.SelectLanguage((UI.ELanguage)PlayerPrefs.GetInt("language", (int)UI.LocalizedText.Language));
         }
 
         void Update()

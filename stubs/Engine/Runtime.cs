@@ -155,6 +155,21 @@ namespace UnityEngine
     }
 
     /// <summary>A GET request to the address, answered in the background; isDone turns true when it ends.</summary>
+    /// <summary>Stand-in for name resolution: the program's start points the hosts that the scripts name
+    /// ("host" or "host:port") at an address of this machine ("127.0.0.1" or "127.0.0.1:port").</summary>
+    public static class HostMap
+    {
+        public static readonly Dictionary<string, string> Map = new Dictionary<string, string>();
+
+        public static string Resolve(string hostPort)
+        {
+            if (Map.TryGetValue(hostPort, out var full)) return full;
+            int colon = hostPort.LastIndexOf(':');
+            string host = colon < 0 ? hostPort : hostPort.Substring(0, colon);
+            return Map.TryGetValue(host, out var h) ? h + hostPort.Substring(host.Length) : hostPort;
+        }
+    }
+
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -164,19 +179,28 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone => m_task.IsCompleted;
         public override bool keepWaiting => !isDone;
+        /// <summary>Requests not answered yet, for a host that waits for the network to settle.</summary>
+        public static int Pending;
 
         public WWW(string url)
         {
             this.url = url;
+            System.Threading.Interlocked.Increment(ref Pending);
             m_task = Task.Run(async () =>
             {
                 try
                 {
-                    var resp = await s_http.GetAsync(url);
+                    var uri = new UriBuilder(url);
+                    var target = HostMap.Resolve(uri.Uri.IsDefaultPort ? uri.Host : uri.Host + ":" + uri.Port);
+                    int colon = target.LastIndexOf(':');
+                    uri.Host = colon < 0 ? target : target.Substring(0, colon);
+                    if (colon >= 0) uri.Port = int.Parse(target.Substring(colon + 1));
+                    var resp = await s_http.GetAsync(uri.Uri);
                     text = await resp.Content.ReadAsStringAsync();
                     if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
                 catch (Exception e) { error = e.Message; }
+                finally { System.Threading.Interlocked.Decrement(ref Pending); }
             });
         }
         public void Dispose() { }

@@ -10,8 +10,8 @@ namespace MMO.Common.Operations
 
         public enum ELoginFrom
         {
-            eLoginFrom_Password = 0,
-            eLoginFrom_Guid = 1,
+            eLoginFrom_Guid = 0,
+            eLoginFrom_Password = 1,
             eLoginFrom_GPlayUserDoesNotExist = 2
         }
     }
@@ -60,13 +60,14 @@ namespace MMO.Common.Operations
         Create = 0, Invite, Exit, Matchmaking, CancelMatchmaking, StartMatchmaking
     }
 
-    public enum EGroupState
-    {
-        None = 0, Wait, Start
-    }
-
+    /// <summary>Group changes share one number: the commands, then the start of the group's match.</summary>
     public enum EGroupStateCommand
     {
-        Create = 0, Remove, Update
+        Create = 0, Remove = 1, Update = 2
+    }
+
+    public enum EGroupState
+    {
+        Start = 3
     }
 }
