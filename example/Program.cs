@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public class Program
+    public partial class Program
     {
         public static ReceptionServer Reception;
         public static Backend Backend;
@@ -28,7 +28,11 @@ namespace Example
             HostMap.Map["backend.example"] = "127.0.0.1:" + Backend.Port;
             foreach (var host in new[] { "reception.local", "game.example", "game-server.example", "test-server.example", "10.10.11.101", "10.10.11.106" })
                 HostMap.Map[host + ":5040"] = Reception.Address;
+            StartGameServer();
         }
+
+        /// <summary>The game server of a match, in Program.Match.cs.</summary>
+        static partial void StartGameServer();
 
         public static int Main(string[] args)
         {

@@ -10,12 +10,19 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
             Host.RegisterScene("Start", BuildStart);
+            RegisterHangar();
+            RegisterMatch();
         }
+
+        /// <summary>The hangar scene ("MainHangar"), in Scenes.Hangar.cs.</summary>
+        static partial void RegisterHangar();
+        /// <summary>The lobby and the level scenes, in Scenes.Match.cs.</summary>
+        static partial void RegisterMatch();
 
         /// <summary>The objects every scene has: the main camera, a canvas, and once per run the app entry and the UI manager.</summary>
         static Transform Common()
