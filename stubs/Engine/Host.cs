@@ -187,10 +187,10 @@ namespace UnityEngine
                 foreach (var t in all) if (t.gameObject.activeInHierarchy) foreach (var c in t.gameObject.m_components.ToArray()) if (c is Behaviour b && b.m_enabled) Disable(b, true);
                 foreach (var t in all)
                     foreach (var c in t.gameObject.m_components.ToArray())
-                    {
                         if (c is MonoBehaviour mb && mb.m_awoken) Call(mb, "OnDestroy");
+                foreach (var t in all)
+                    foreach (var c in t.gameObject.m_components.ToArray())
                         c.m_destroyed = true;
-                    }
                 if (g.transform.parent != null) g.transform.parent.m_children.Remove(g.transform);
                 foreach (var t in all) { t.gameObject.m_destroyed = true; Unregister(t.gameObject); }
             }

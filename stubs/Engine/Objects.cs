@@ -63,6 +63,7 @@ namespace UnityEngine
             foreach (var kv in map) if (kv.Key is Component c) ((Component)kv.Value).CopyFieldsFrom(c, map);
             copy.transform.SetParent(parent, false);
             if (parent == null) Host.AddRoot(copy);
+            foreach (var t in copy.transform.SelfAndDescendants().Where(t => t.gameObject.activeInHierarchy)) t.gameObject.Activated();
             Host.EndDefer();
             return map[original];
         }
@@ -213,7 +214,12 @@ namespace UnityEngine
         internal static object CopyValue(object v, Dictionary<Object, Object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
+            if (v is Events.UnityEventBase ev)
+            {
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(v.GetType());
+                copy.CopyFrom(ev, d => d.Target is Object t && map.TryGetValue(t, out var m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
+                return copy;
+            }
             if (v is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
             {
                 var c = (Array)a.Clone();

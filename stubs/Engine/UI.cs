@@ -9,7 +9,11 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T>(T arg);
 
-    public abstract class UnityEventBase { }
+    public abstract class UnityEventBase
+    {
+        /// <summary>A copy made by Instantiate takes the listeners that the scene set, with their targets mapped.</summary>
+        internal virtual void CopyFrom(UnityEventBase src, Func<Delegate, Delegate> map) { }
+    }
 
     public class UnityEvent : UnityEventBase
     {
@@ -19,6 +23,7 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => m_calls.Clear();
         public int ListenerCount => m_calls.Count;
         public void Invoke() { foreach (var c in m_calls.ToArray()) c(); }
+        internal override void CopyFrom(UnityEventBase src, Func<Delegate, Delegate> map) { foreach (var c in ((UnityEvent)src).m_calls) m_calls.Add((UnityAction)map(c)); }
     }
 
     public class UnityEvent<T> : UnityEventBase
@@ -28,6 +33,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T> a) => m_calls.Remove(a);
         public void RemoveAllListeners() => m_calls.Clear();
         public void Invoke(T v) { foreach (var c in m_calls.ToArray()) c(v); }
+        internal override void CopyFrom(UnityEventBase src, Func<Delegate, Delegate> map) { foreach (var c in ((UnityEvent<T>)src).m_calls) m_calls.Add((UnityAction<T>)map(c)); }
     }
 }
 
@@ -97,6 +103,11 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
+        internal override void CopyFieldsFrom(Component src, Dictionary<Object, Object> map)
+        {
+            base.CopyFieldsFrom(src, map);
+            options = ((Dropdown)src).options.ConvertAll(o => new OptionData(o.text));
+        }
         int m_value;
         public int value
         {
