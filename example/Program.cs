@@ -21,7 +21,8 @@ namespace Example
         public static void StartServers()
         {
             Reception = new ReceptionServer(Path.Combine(AppContext.BaseDirectory, "Data", "static.json"));
-            Reception.AddAccount("tanker", "secret", "Tanker", 500, 300);
+            // Tanker last played on this machine, so another account logging in here is offered to move to it.
+            Reception.AddAccount("tanker", "secret", "Tanker", 500, 300).DeviceId = SystemInfo.deviceUniqueIdentifier;
             Reception.AddAccount("rookie", "rookie", "Rookie");
             // The region router answers a name of its own; the client adds the reception port.
             Backend = new Backend("reception.local");
@@ -76,7 +77,11 @@ namespace Example
                     break;
                 case "type": Find<InputField>(p[1]).Type(p.Length > 2 ? p[2] : ""); break;
                 case "toggle": Find<Toggle>(p[1]).isOn = p[2] == "on"; break;
-                case "select": Find<Dropdown>(p[1]).value = int.Parse(p[2]); break;
+                case "select":
+                    var d = Find<Dropdown>(p[1]);
+                    if (!d.IsInteractable()) throw new InvalidOperationException(p[1] + " is locked");
+                    d.value = int.Parse(p[2]);
+                    break;
                 case "wait": Step(float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture)); return;
                 case "until":
                     if (!Host.RunUntil(() => { System.Threading.Thread.Sleep(2); return Host.ActiveScene == p[1]; }, 15f)) throw new TimeoutException("still in " + Host.ActiveScene);
@@ -124,6 +129,8 @@ namespace Example
 
         static bool Print(Transform t, int depth, System.Text.StringBuilder sb)
         {
+            var fade = t.GetComponent<CanvasGroup>();
+            if (fade != null && fade.alpha == 0f) return false;
             var inner = new System.Text.StringBuilder();
             bool any = false;
             for (int i = 0; i < t.childCount; i++)

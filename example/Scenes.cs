@@ -105,6 +105,10 @@ namespace Example
             Wiring.Button(dlg.m_controlsDlg, "Joysticks", () => Game.Instance.ChangeControlsMode(0));
             Wiring.Button(dlg.m_controlsDlg, "Touch", () => Game.Instance.ChangeControlsMode(1));
             Wiring.Button(dlg.m_controlsDlg, "CloseControls", dlg.OnCloseControlsDlg);
+            Wiring.Add<ControlsPanel>(dlg.m_controlsDlg, "JoysticksPanel").m_iId = 0;
+            Wiring.Add<ControlsPanel>(dlg.m_controlsDlg, "TouchPanel").m_iId = 1;
+            foreach (var panel in dlg.m_controlsDlg.GetComponentsInChildren<ControlsPanel>())
+                Wiring.Label(panel.transform, "Mode", panel.name);
             return dlg;
         }
 

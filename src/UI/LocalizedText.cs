@@ -3,8 +3,7 @@
  * translations into the Text or Dropdown on the same object. Each enabled component subscribes to
  * a static event in OnEnable and leaves it in OnDisable. SelectLanguage saves the choice and
  * raises that event, and each handler calls Init, which rebuilds the table only when the selected
- * language differs from the loaded one. The static GetText reads the table without calling Init,
- * so some component must have loaded it first.
+ * language differs from the loaded one. The static GetText calls Init too.
  */
 using UnityEngine;
 using System;
@@ -39,6 +38,7 @@ namespace UI
             if (string.IsNullOrEmpty(key))
                 return string.Empty;
 
+            Init();
             return s_arDb[key];
         }
 

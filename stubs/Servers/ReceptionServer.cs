@@ -33,6 +33,8 @@ namespace Servers
             public int[] Upgrade; // type, vehicle, item, level
             public DateTime UpgradeStart, PickupTime;
             public List<int> Friends = new List<int>();
+            public List<string> Unread = new List<string>();
+            public DateTime ChatBannedUntil;
             public Connection Connection;
         }
 
@@ -163,6 +165,14 @@ namespace Servers
                         return;
                     }
                 case 18: Reply(a, code, new Hashtable()); return;
+                case 19:
+                    {
+                        // Channel, name, message, hours, account: the account may not chat for that many hours.
+                        var o = m_accounts.FirstOrDefault(x => x.Id == (int)Arg(4));
+                        if (o != null) o.ChatBannedUntil = Clock().AddHours((int)Arg(3));
+                        Respond(c, code, null, (short)(o == null ? 1 : 0));
+                        return;
+                    }
                 default: Respond(c, code, null); return;
             }
         }
@@ -221,7 +231,7 @@ namespace Servers
             var t = new Hashtable
             {
                 { "accountId", a.Id }, { "guid", a.Guid }, { "name", a.Name }, { "xp", a.Xp }, { "golds", a.Golds }, { "money", a.Money },
-                { "migrateAttempts", a.MigrateAttempts }, { "slots", a.Slots.ToArray() }, { "unread", new object[0] },
+                { "migrateAttempts", a.MigrateAttempts }, { "slots", a.Slots.ToArray() }, { "unread", a.Unread.ToArray() },
                 { "items", a.Items.Select(i => (object)new Hashtable { { "id", i[0] }, { "vehicle_id", i[1] }, { "upgrade_armor", i[2] }, { "upgrade_gun", i[3] }, { "upgrade_tower", i[4] }, { "upgrade_engine", i[5] } }).ToArray() },
                 { "activeUpgrade", a.Upgrade == null ? null : new Hashtable { { "type", a.Upgrade[0] }, { "vehicle_id", a.Upgrade[1] }, { "item_id", a.Upgrade[2] }, { "level", a.Upgrade[3] }, { "elapsed", (int)(Clock() - a.UpgradeStart).TotalSeconds } } },
                 { "group", GroupTable(a) },
@@ -300,6 +310,7 @@ namespace Servers
             var other = m_accounts.FirstOrDefault(x => x != a && x.DeviceId == device && x.Login != null);
             if (other == null || a.Connection == null) return;
             a.MigrateAttempts++;
+            SendState(a);
             Event(a.Connection, 3, new Hashtable { { "guid", other.Guid }, { "name", other.Name }, { "coins", other.Golds }, { "money", other.Money }, { "xp", other.Xp }, { "vehicles", other.Items.Count } });
         }
 
