@@ -2,6 +2,8 @@
 // and start buttons, the social dialog (friend search, user info, channels, chat ban), the unread
 // marker, the share button and the account migration offer.
 using System.Linq;
+using MMO.Client.Unity.Operations;
+using MMO.Client.Unity.Reseption;
 using UI;
 using UI.Group;
 using UI.Social;
@@ -60,12 +62,31 @@ namespace Example
             if (b.onClick.ListenerCount == 0) b.onClick.AddListener(onClick);
         }
 
+        /// <summary>The friend list tab: a row per friend of the account, each with a remove button that asks first.</summary>
+        static void ShowFriends(SocialDlg social)
+        {
+            social.OnPressFriendList();
+            foreach (Transform row in social.m_friendList)
+                Object.DestroyImmediate(row.gameObject);
+            var remove = social.GetComponentsInChildren<RemoveFriendDlg>()[0];
+            foreach (var friend in Rc.Instance.Friends)
+            {
+                var row = Wiring.Child(social.m_friendList, "Friend").transform;
+                Wiring.Label(row, "FriendName", friend.name);
+                Wiring.Button(row, "RemoveFriend", () =>
+                {
+                    remove.Setup(friend, () => Cl2Rc_RemoveFriend.SendRequest(Rc.Instance, friend.accountId, (h, r) => ShowFriends(social)));
+                    remove.gameObject.SetActive(true);
+                });
+            }
+        }
+
         static void BuildSocialDlg(SelectCharacterScreen screen)
         {
             var social = screen.m_social;
             Wiring.Fill(social.m_userInfoDlg, 2);
             Wiring.Button(social.transform, "BackSocial", screen.OnPressBackSocialBtn);
-            Wiring.Button(social.transform, "Friends", social.OnPressFriendList);
+            Wiring.Button(social.transform, "Friends", () => ShowFriends(social));
             Wiring.Button(social.transform, "Channels", social.OnPressChannelList);
             social.m_findFrienInput.name = "FindFriend";
             social.m_findFrienInput.onEndEdit.AddListener(social.OnEndEditFindFriendName);
@@ -100,7 +121,11 @@ namespace Example
                 channel.m_noactive.gameObject.SetActive(false);
             }
 
-            foreach (var hidden in new Component[] { social.m_findList, social.m_channelList, social.m_userInfoDlg, hammer })
+            var remove = Wiring.Add<RemoveFriendDlg>(social.transform, "RemoveFriendDlg", 1);
+            Wiring.Button(remove.transform, "RemoveOk", remove.OnPressOk);
+            Wiring.Button(remove.transform, "RemoveCancel", remove.OnPressCancel);
+
+            foreach (var hidden in new Component[] { social.m_findList, social.m_channelList, social.m_userInfoDlg, hammer, remove })
                 hidden.gameObject.SetActive(false);
         }
     }

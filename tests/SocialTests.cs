@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SocialFindsAPlayerAddsAnOnlineFriendBansAndMarksUnread()
+        public void SocialFindsAPlayerAddsAndRemovesAnOnlineFriendBansAndMarksUnread()
         {
             Play.Servers();
             var tanker = Program.Reception.Find("tanker");
@@ -98,6 +98,10 @@ namespace Tests
                 Play.Do("click AddFriend", "click BanUser", "click BanHammer", "click Ban24h", "click Channels");
                 Assert.Contains("channelName \"General\"", Play.Screen());
                 Assert.True(Play.Until(() => tanker.Friends.Contains(rookie.Id) && rookie.ChatBannedUntil > DateTime.UtcNow.AddHours(23)));
+                Play.Do("click Friends", "click RemoveFriend");
+                Assert.Matches("WarningText \".*Rookie", Play.Screen());
+                Play.Do("click RemoveOk");
+                Assert.True(Play.Until(() => !tanker.Friends.Contains(rookie.Id) && !Play.Shows("FriendName")), Play.Screen());
             }
             finally { friend.Peer.Disconnect(); tanker.Unread.Clear(); }
         }

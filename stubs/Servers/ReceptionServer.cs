@@ -161,7 +161,7 @@ namespace Servers
                         int id = (int)Arg(0);
                         bool ok = id != a.Id && m_accounts.Any(x => x.Id == id) && !a.Friends.Contains(id);
                         if (ok) a.Friends.Add(id);
-                        Respond(c, code, new Hashtable { { "m_bSuccess", ok } });
+                        Reply(a, code, new Hashtable { { "m_bSuccess", ok } });
                         return;
                     }
                 case 18: Reply(a, code, new Hashtable()); return;
@@ -173,6 +173,7 @@ namespace Servers
                         Respond(c, code, null, (short)(o == null ? 1 : 0));
                         return;
                     }
+                case 26: Reply(a, code, new Hashtable { { "m_bSuccess", a.Friends.Remove((int)Arg(0)) } }); return;
                 default: Respond(c, code, null); return;
             }
         }
@@ -232,6 +233,7 @@ namespace Servers
             {
                 { "accountId", a.Id }, { "guid", a.Guid }, { "name", a.Name }, { "xp", a.Xp }, { "golds", a.Golds }, { "money", a.Money },
                 { "migrateAttempts", a.MigrateAttempts }, { "slots", a.Slots.ToArray() }, { "unread", a.Unread.ToArray() },
+                { "friends", a.Friends.Select(id => (object)new Hashtable { { "accountId", id }, { "name", m_accounts.First(x => x.Id == id).Name } }).ToArray() },
                 { "items", a.Items.Select(i => (object)new Hashtable { { "id", i[0] }, { "vehicle_id", i[1] }, { "upgrade_armor", i[2] }, { "upgrade_gun", i[3] }, { "upgrade_tower", i[4] }, { "upgrade_engine", i[5] } }).ToArray() },
                 { "activeUpgrade", a.Upgrade == null ? null : new Hashtable { { "type", a.Upgrade[0] }, { "vehicle_id", a.Upgrade[1] }, { "item_id", a.Upgrade[2] }, { "level", a.Upgrade[3] }, { "elapsed", (int)(Clock() - a.UpgradeStart).TotalSeconds } } },
                 { "group", GroupTable(a) },

@@ -21,7 +21,7 @@ namespace MMO.Common.Operations
         Login = 1, GetDailyBonus, GroupAction, StartRevardedAds, FinishRevardedAds, TryMigrate, GameRequest,
         TryToBuySlot, TryToChangeSlot, TryBuyVehicle, BuyGolds, TryStartUpgrade, TryEndUpgrade,
         TryToPickupDailyBonus, FindFriend, GetUserInfo, TryAddFriend, GetWeekEventData, BanChat,
-        TryToChangeVehicle, TryToRespawn, Move, LookAt, Attack, AltAttack
+        TryToChangeVehicle, TryToRespawn, Move, LookAt, Attack, AltAttack, RemoveFriend
     }
 
     public enum EEventCode : byte

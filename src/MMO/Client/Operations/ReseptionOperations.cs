@@ -189,6 +189,17 @@ namespace MMO.Client.Unity.Operations
         }
     }
 
+    public static class Cl2Rc_RemoveFriend
+    {
+        public class Reply { public bool m_bSuccess; }
+        public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.RemoveFriend) { } }
+
+        public static void SendRequest(Rc rc, int accountId, Action<IOperationHandler, EOpRet> callback)
+        {
+            rc.Send(new Handler(), callback, accountId);
+        }
+    }
+
     public static class Cl2Rc_GetWeekEventData
     {
         public class Reply { }

@@ -48,6 +48,7 @@ namespace MMO.Client.Unity.Reseption
             VehicleSlots = new List<int>();
             Items = new List<StaticData.item>();
             NotReadedMessages = new List<string>();
+            Friends = new List<FriendInfo>();
             UpgradeManager = new UpgradeManager();
         }
 
@@ -84,6 +85,7 @@ namespace MMO.Client.Unity.Reseption
         public List<int> VehicleSlots { get; private set; }
         public List<StaticData.item> Items { get; private set; }
         public List<string> NotReadedMessages { get; private set; }
+        public List<FriendInfo> Friends { get; private set; }
         public Group Group { get; private set; }
         public UpgradeManager UpgradeManager { get; private set; }
         public ActiveUpgrade ActiveUpgrade { get; private set; }
@@ -176,6 +178,12 @@ namespace MMO.Client.Unity.Reseption
             if (t.Has("golds")) Golds = (int)t["golds"];
             if (t.Has("money")) Money = (int)t["money"];
             if (t.Has("migrateAttempts")) MigrateAttempts = (int)t["migrateAttempts"];
+            if (t.Has("friends"))
+            {
+                Friends = new List<FriendInfo>();
+                foreach (Hashtable row in (object[])t["friends"])
+                    Friends.Add(new FriendInfo { accountId = (int)row["accountId"], name = (string)row["name"] });
+            }
             if (t.Has("unread"))
             {
                 NotReadedMessages.Clear();
