@@ -1,6 +1,6 @@
 // Stand-in for the game's reception server: player accounts (login by password or by device
 // key), balances, vehicle slots and owned vehicles, purchases, upgrades, daily rewards, rewarded
-// ads, groups, friends, account migration, the weekly experience event, and the hand-over to a
+// ads, groups, friends, chat bans, account migration, the weekly experience event, and the hand-over to a
 // game server. Each answer is computed from the request and the accounts; prices and upgrade
 // steps come from the game's static data file. After every change the account's state is sent
 // to its connection as an event, then the operation's reply.
