@@ -24,6 +24,10 @@ namespace Example
             // Tanker last played on this machine, so another account logging in here is offered to move to it.
             Reception.AddAccount("tanker", "secret", "Tanker", 500, 300).DeviceId = SystemInfo.deviceUniqueIdentifier;
             Reception.AddAccount("rookie", "rookie", "Rookie");
+            // Leader is the master of a group in which Wingman (who has no password) is ready.
+            Reception.AddAccount("leader", "leader", "Leader");
+            Reception.AddAccount("wingman", null, "Wingman");
+            Reception.CreateGroup("leader", "wingman");
             // The region router answers a name of its own; the client adds the reception port.
             Backend = new Backend("reception.local");
             HostMap.Map["backend.example"] = "127.0.0.1:" + Backend.Port;

@@ -53,16 +53,13 @@ namespace Tests
         [Fact]
         public void GroupMasterGetsReadyAndStartsTheGroup()
         {
-            Play.Servers();
-            if (Program.Reception.Find("mate") == null) Program.Reception.AddAccount("mate", null, "Mate");
-            Program.Reception.CreateGroup("tanker", "mate");
             int state = -1;
             Action<MMO.Common.NetData.Rc2Cl_ChangeGroupState> onState = s => state = s.m_state;
-            Login("tanker", "secret");
+            Login("leader", "leader");
             RcClient.Instance.Rc.OnChangeGroupState = onState + RcClient.Instance.Rc.OnChangeGroupState;
             try
             {
-                Assert.True(Play.Until(() => Play.Screen().Contains("name \"Mate\"")), Play.Screen());
+                Assert.True(Play.Until(() => Play.Screen().Contains("name \"Wingman\"")), Play.Screen());
                 Assert.False(Play.Shows("StartGroup"));
                 Play.Do("click Ready");
                 Assert.True(Play.Until(() => Play.Shows("StartGroup") && Play.Shows("NotReady")), Play.Screen());
