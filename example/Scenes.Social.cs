@@ -1,6 +1,6 @@
 // The hangar's group, social and account dialogs: the group slots with the vehicle list's ready
-// and start buttons, the social dialog (friend search, user info, channels, chat ban), the unread
-// marker, the share button and the account migration offer.
+// and start buttons, the social dialog (friend search, user info, friend list and removal,
+// channels, chat ban), the unread marker, the share button and the account migration offer.
 using System.Linq;
 using MMO.Client.Unity.Operations;
 using MMO.Client.Unity.Reseption;
@@ -33,9 +33,9 @@ namespace Example
 
         static void BuildGroup(SelectCharacterScreen screen, HangarController hangar)
         {
-            var group = Wiring.Add<GroupDlg>(screen.m_header, "GroupDlg", 3);
-            group.gameObject.AddComponent<CanvasGroup>();
-            group.m_canvasGroup = group.GetComponent<CanvasGroup>();
+            var group = Wiring.Child(screen.m_header, "GroupDlg").AddComponent<GroupDlg>();
+            group.m_canvasGroup = group.gameObject.AddComponent<CanvasGroup>();
+            Wiring.Fill(group, 3);
             foreach (var slot in group.m_arSlots)
             {
                 Wiring.Label(slot.m_stateFree, "Free", "free");
