@@ -45,7 +45,7 @@ namespace Tests
         {
             Login("rookie", "rookie");
             Assert.True(Play.Until(() => Play.Shows("migrateWindow")), Play.Screen());
-            Assert.Contains("coinsCount \"500\"", Play.Screen());
+            Assert.Contains("accountName \"Tanker", Play.Screen());
             Play.Do("click Migrate", "until MainHangar");
             Assert.True(Play.Until(() => Rc.Instance.UserName == "Tanker"));
         }
