@@ -1,0 +1,43 @@
+using Example;
+using MMO.Client.Unity.Reseption;
+using UI;
+using Xunit;
+
+namespace Tests
+{
+    public class ShopTests
+    {
+        static Servers.ReceptionServer.Account Login(int money)
+        {
+            Play.Servers();
+            var tanker = Program.Reception.Find("tanker");
+            tanker.Money = money;
+            Play.Start();
+            Play.Do("click ShowLogin", "type login tanker", "type password secret", "click Login", "until MainHangar");
+            return tanker;
+        }
+
+        [Fact]
+        public void CurrencyShopBuysGoldsForMoneyRefusesShortMoneyAndLeavesStoreUnpaid()
+        {
+            var tanker = Login(300);
+            int golds = tanker.Golds;
+            Play.Do("click AddGolds", "click BuyGolds2500");
+            Assert.True(Play.Until(() => Rc.Instance.Golds == golds + 2500 && !Play.Shows("BuyCoinsDlg")), Play.Screen());
+            Assert.Equal(50, tanker.Money);
+            Play.Do("click AddGolds", "click BuyGolds7500");
+            Assert.True(Play.Shows("BuyMoney1200"), Play.Screen());
+            Play.Do("click BuyMoney1200");
+            Assert.Equal("cube.mediumbox", Utils.InAppBilling.Instance.Attempts[Utils.InAppBilling.Instance.Attempts.Count - 1]);
+            Play.Do("wait 1");
+            Assert.Equal(50, tanker.Money);
+            Assert.Equal(golds + 2500, tanker.Golds);
+            // Too little money for a slot: the dialog shows the balance and leads to the money tab.
+            UIManager.Instance().ShowDialogOfLackCubes(200);
+            Play.Do("wait 1");
+            Assert.Contains("nowCount \"50\"", Play.Screen());
+            Play.Do("click Ok");
+            Assert.True(Play.Shows("BuyMoney500") && !Play.Shows("nowCount"), Play.Screen());
+        }
+    }
+}
