@@ -1,6 +1,9 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
-// reception server, money through the store), the lack-of-currency dialogs that lead to it.
+// reception server, money through the store), the lack-of-currency dialogs that lead to it, and
+// the daily rewards calendar with its claim and tooltips.
 using UI;
+using UI.DailyRewards;
+using UI.Tooltip;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +18,39 @@ namespace Example
             Wiring.Button(header, "AddMoney", screen.OnPressShowBuyGoldsDlg);
             Object.DestroyImmediate(screen.m_buyGoldsDlgPref.gameObject);
             screen.m_buyGoldsDlgPref = BuyCoinsPrefab();
+            BuildDailyRewards(screen);
+        }
+
+        static void BuildDailyRewards(SelectCharacterScreen screen)
+        {
+            var daily = screen.m_dailyRewards;
+            Wiring.Button(screen.m_header, "DailyRewards", screen.OnPressShowDailyRewardsBtn);
+            Wiring.Button(daily.transform, "CloseDailyRewards", screen.OnPressCloseDailyRewardsBtn);
+            Wiring.Button(daily.transform, "DailyInfo", daily.OnShowInfoTooltip);
+            daily.m_getGiftButton.name = "GetGift";
+            daily.m_getGiftButton.onClick.AddListener(daily.OnTryPickupGift);
+            daily.m_giftsContainer.gameObject.AddComponent<GridLayoutGroup>();
+            daily.m_nextGiftTimer.transform.SetParent(daily.m_timerContainer, false);
+            daily.m_giftIcons = new[] { Sprite.Create("golds"), Sprite.Create("money") };
+            daily.m_Tooltip.m_canvasGroup = daily.m_Tooltip.gameObject.AddComponent<CanvasGroup>();
+            Wiring.Fill(daily.m_Tooltip, 1);
+            foreach (var pref in new[] { daily.m_dailyGiftViewPrefab, daily.m_textTooltipPrefab, daily.m_giftRewardTooltipPrefab })
+                Object.DestroyImmediate(pref);
+
+            var cell = new GameObject("DailyGift").AsPrefab().AddComponent<DailyGiftView>();
+            cell.gameObject.AddComponent<Image>();
+            cell.m_tooltipPrefab = Wiring.Prefab<DailyGiftTooltip>("GiftTooltip").gameObject;
+            Wiring.Fill(cell, 2);
+            Wiring.Label(cell.m_takenOverlayContainer, "Taken", "taken");
+            daily.m_dailyGiftViewPrefab = cell.gameObject;
+            var info = Wiring.Prefab<TextTooltip>("InfoTooltip");
+            info.m_text.text = "A gift for each day you play";
+            daily.m_textTooltipPrefab = info.gameObject;
+            var reward = new GameObject("RewardTooltip").AsPrefab().AddComponent<Tooltip>();
+            reward.m_canvasGroup = reward.gameObject.AddComponent<CanvasGroup>();
+            Wiring.Fill(reward, 1);
+            Wiring.Add<DailyRewardTooltip>(reward.m_contentContainer, "Reward", 1);
+            daily.m_giftRewardTooltipPrefab = reward.gameObject;
         }
 
         /// <summary>The currency shop that the screen opens: its buttons act on the open copy.</summary>

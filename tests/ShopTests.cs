@@ -39,5 +39,24 @@ namespace Tests
             Play.Do("click Ok");
             Assert.True(Play.Shows("BuyMoney500") && !Play.Shows("nowCount"), Play.Screen());
         }
+
+        [Fact]
+        public void DailyRewardIsClaimedOnceADay()
+        {
+            Play.Servers();
+            var tanker = Program.Reception.Find("tanker");
+            tanker.LastPickedGift = 0;
+            tanker.PickupTime = default(System.DateTime);
+            int golds = Login(300).Golds;
+            Play.Do("click DailyRewards", "click showTooltipButton");
+            Assert.Contains("position \"", Play.Screen());
+            Play.Do("click GetGift");
+            Assert.True(Play.Until(() => tanker.Golds == golds + 10 && Play.Shows("RewardTooltip") && !Play.Shows("GetGift")), Play.Screen());
+            Assert.Contains("count \"10\"", Play.Screen());
+            // Nothing to claim until tomorrow: the calendar counts down instead.
+            Play.Do("click DailyRewards");
+            Assert.True(Play.Shows("nextGiftTimer") && Play.Shows("Taken") && !Play.Shows("GetGift"), Play.Screen());
+            Assert.Equal(1, tanker.LastPickedGift);
+        }
     }
 }
