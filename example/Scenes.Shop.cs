@@ -1,6 +1,7 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
 // reception server, money through the store), the lack-of-currency dialogs that lead to it, and
-// the daily rewards calendar with its claim and tooltips.
+// the daily rewards calendar with its claim and tooltips, the rewarded-ads button and the gift it
+// brings.
 using UI;
 using UI.DailyRewards;
 using UI.Tooltip;
@@ -19,6 +20,12 @@ namespace Example
             Object.DestroyImmediate(screen.m_buyGoldsDlgPref.gameObject);
             screen.m_buyGoldsDlgPref = BuyCoinsPrefab();
             BuildDailyRewards(screen);
+
+            screen.m_showAds.gameObject.AddComponent<Image>();
+            screen.m_giftBtn.onClick.AddListener(screen.OnOpenRewardDlg);
+            var reward = screen.m_rewardDlg;
+            reward.m_openBtn.onClick.AddListener(reward.OnPressOpen);
+            reward.m_closeDlgBtn.onClick.AddListener(screen.OnCloseRewardDlg);
         }
 
         static void BuildDailyRewards(SelectCharacterScreen screen)

@@ -58,5 +58,23 @@ namespace Tests
             Assert.True(Play.Shows("nextGiftTimer") && Play.Shows("Taken") && !Play.Shows("GetGift"), Play.Screen());
             Assert.Equal(1, tanker.LastPickedGift);
         }
+
+        [Fact]
+        public void RewardedAdBringsAGiftThatTheDialogOpens()
+        {
+            var tanker = Login(300);
+            int golds = tanker.Golds;
+            Assert.True(Play.Until(() => Play.Shows("showAds")), Play.Screen());
+            var ads = Program.Find<ShowAdsBtn>("showAds");
+            Assert.True(Play.Until(() => ads.GetComponent<UnityEngine.UI.Image>().sprite == ads.m_animSprite), "the button blinks");
+            Play.Do("click showAds");
+            Assert.True(Play.Until(() => Play.Shows("giftBtn") && !Play.Shows("showAds")), Play.Screen());
+            Assert.Equal(golds + 10, tanker.Golds);
+            Play.Do("click giftBtn", "click openBtn", "wait 2");
+            Assert.Contains("goldsCount \"10\"", Play.Screen());
+            Assert.Equal(golds + 10, Rc.Instance.Golds);
+            Play.Do("click closeDlgBtn");
+            Assert.False(Play.Shows("rewardDlg") || Play.Shows("giftBtn"), Play.Screen());
+        }
     }
 }
