@@ -1,7 +1,7 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
 // reception server, money through the store), the lack-of-currency dialogs that lead to it, and
 // the daily rewards calendar with its claim and tooltips, the rewarded-ads button and the gift it
-// brings.
+// brings, and the thimble draw of a vehicle.
 using UI;
 using UI.DailyRewards;
 using UI.Tooltip;
@@ -26,6 +26,36 @@ namespace Example
             var reward = screen.m_rewardDlg;
             reward.m_openBtn.onClick.AddListener(reward.OnPressOpen);
             reward.m_closeDlgBtn.onClick.AddListener(screen.OnCloseRewardDlg);
+            BuildThimbles(screen);
+        }
+
+        /// <summary>The vehicle draw behind the screen's try-buy button: three thimbles, tapped by name.</summary>
+        static void BuildThimbles(SelectCharacterScreen screen)
+        {
+            var go = Wiring.Child(screen.transform, "BuyVehicleDlg");
+            go.SetActive(false);
+            var draw = go.AddComponent<BuyVehicleDlg>();
+            draw.m_root = screen;
+            draw.m_pivots = new Transform[3];
+            draw.m_thimble = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                int id = i + 1;
+                draw.m_pivots[i] = Wiring.Child(go.transform, "Pivot" + id).transform;
+                var thimble = Wiring.Child(go.transform, "Thimble" + id).AddComponent<Thimble>();
+                thimble.onClick = new UnityEngine.Events.UnityEvent();
+                thimble.onClick.AddListener(() => draw.OnSelect(id));
+                thimble.gameObject.AddComponent<Button>().onClick.AddListener(thimble.OnMouseDown);
+                draw.m_thimble[i] = thimble.transform;
+            }
+            draw.m_selectionEffect = Wiring.Prefab<Transform>("SelectionEffect");
+            Wiring.Fill(draw, 2);
+            draw.m_buyBtn.name = "Draw";
+            draw.m_buyBtn.onClick.AddListener(draw.OnStartBuy);
+            draw.m_playBtn.name = "PlayDrawn";
+            draw.m_playBtn.gameObject.AddComponent<Button>().onClick.AddListener(screen.OnPressStartBtn);
+            Wiring.Button(go.transform, "CloseDraw", () => { go.SetActive(false); screen.OnCloseBuyTankDlg(); });
+            screen.m_tryBuyBtn.onClick.AddListener(() => { screen.OnOpenBuyTankDlg(); go.SetActive(true); });
         }
 
         static void BuildDailyRewards(SelectCharacterScreen screen)

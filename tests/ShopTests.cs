@@ -76,5 +76,19 @@ namespace Tests
             Play.Do("click closeDlgBtn");
             Assert.False(Play.Shows("rewardDlg") || Play.Shows("giftBtn"), Play.Screen());
         }
+
+        [Fact]
+        public void ThimbleDrawGivesAVehicleUnderTheChosenThimble()
+        {
+            var tanker = Login(300);
+            int owned = tanker.Items.Count;
+            // A pick while the thimbles are mixed is ignored.
+            Play.Do("click tryBuyBtn", "click Draw", "click Thimble1", "wait 2", "click Thimble2", "wait 1.5");
+            Assert.True(Play.Shows("PlayDrawn"), Play.Screen());
+            Assert.Equal(owned + 1, tanker.Items.Count);
+            int drawn = Program.Find<SelectCharacterScreen>("SelectCharacterScreen").SelectedVehicle;
+            Assert.Equal(drawn, tanker.Items[owned][1]);
+            Assert.Equal("Pivot2", Program.Find<UnityEngine.Transform>("Tank" + drawn).parent.name);
+        }
     }
 }
