@@ -62,6 +62,10 @@ namespace Tests
         [Fact]
         public void RewardedAdBringsAGiftThatTheDialogOpens()
         {
+            // No move offer, whose balance push would show the gift as already credited.
+            Play.Servers();
+            foreach (var other in new[] { "rookie", "leader" })
+                Program.Reception.Find(other).DeviceId = null;
             var tanker = Login(300);
             int golds = tanker.Golds;
             Assert.True(Play.Until(() => Play.Shows("showAds")), Play.Screen());
