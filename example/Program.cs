@@ -28,6 +28,9 @@ namespace Example
             Reception.AddAccount("leader", "leader", "Leader");
             Reception.AddAccount("wingman", null, "Wingman");
             Reception.CreateGroup("leader", "wingman");
+            // This week's experience so far, for the weekly event's standings.
+            Reception.Find("tanker").WeekXp = 1200;
+            Reception.Find("rookie").WeekXp = 700;
             // The region router answers a name of its own; the client adds the reception port.
             Backend = new Backend("reception.local");
             HostMap.Map["backend.example"] = "127.0.0.1:" + Backend.Port;

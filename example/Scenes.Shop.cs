@@ -1,7 +1,8 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
 // reception server, money through the store), the lack-of-currency dialogs that lead to it, and
 // the daily rewards calendar with its claim and tooltips, the rewarded-ads button and the gift it
-// brings, and the thimble draw of a vehicle.
+// brings, the thimble draw of a vehicle, and the weekly experience event.
+using System.Linq;
 using UI;
 using UI.DailyRewards;
 using UI.Tooltip;
@@ -27,6 +28,33 @@ namespace Example
             reward.m_openBtn.onClick.AddListener(reward.OnPressOpen);
             reward.m_closeDlgBtn.onClick.AddListener(screen.OnCloseRewardDlg);
             BuildThimbles(screen);
+            BuildWeekEvent(screen, hangar);
+        }
+
+        /// <summary>The week's standings on the hangar, and the vehicle list's dialog with the top five.</summary>
+        static void BuildWeekEvent(SelectCharacterScreen screen, HangarController hangar)
+        {
+            var list = screen.transform.parent.GetComponentsInChildren<VehicleList>().FirstOrDefault();
+            if (list == null)
+            {
+                list = Wiring.Child(hangar.transform, "VehicleList").AddComponent<VehicleList>();
+                list.m_root = screen;
+                Wiring.Fill(list, 2);
+            }
+            Object.DestroyImmediate(list.m_weekEventDlg.gameObject);
+            var dlg = Wiring.Add<WeekEventDlg>(screen.transform, "WeekEventDlg", 2);
+            dlg.gameObject.SetActive(false);
+            var top = dlg.gameObject.AddComponent<Top10>();
+            top.m_names = new[] { dlg.m_name1, dlg.m_name2, dlg.m_name3, dlg.m_name4, dlg.m_name5 };
+            top.m_points = new[] { dlg.m_xp1, dlg.m_xp2, dlg.m_xp3, dlg.m_xp4, dlg.m_xp5 };
+            Wiring.Button(dlg.transform, "CloseWeekEvent", dlg.OnPressExit);
+            list.m_weekEventDlg = dlg.transform;
+
+            var view = Wiring.Add<WeekEventView>(hangar.transform, "WeekEventView", 2);
+            foreach (var t in new[] { view.m_oldPlace, view.m_oldRewardMoney, view.m_oldRewardGolds })
+                t.transform.SetParent(view.m_rewardDlg, false);
+            Wiring.Button(view.m_rewardDlg, "TakeWeekReward", view.OnPressCloseRewardDlg);
+            Wiring.Button(view.transform, "WeekEvent", list.OnPressShowWeekEventDlg);
         }
 
         /// <summary>The vehicle draw behind the screen's try-buy button: three thimbles, tapped by name.</summary>

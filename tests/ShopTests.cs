@@ -94,5 +94,34 @@ namespace Tests
             Assert.Equal(drawn, tanker.Items[owned][1]);
             Assert.Equal("Pivot2", Program.Find<UnityEngine.Transform>("Tank" + drawn).parent.name);
         }
+
+        [Fact]
+        public void WeekEventShowsStandingsAndPaysLastWeeksPlace()
+        {
+            var tanker = Login(300);
+            int golds = tanker.Golds;
+            Play.Do("click WeekEvent");
+            Assert.Contains("selfPos \"1.\"", Play.Screen());
+            Assert.Contains("name2 \"Rookie\"", Play.Screen());
+            var clock = Program.Reception.Clock;
+            Program.Reception.Clock = () => clock().AddDays(7);
+            try
+            {
+                Login(300);
+                Assert.True(Play.Until(() => Play.Shows("TakeWeekReward")), Play.Screen());
+                Assert.Contains("oldRewardGolds \"100\"", Play.Screen());
+                Assert.Equal(golds + 100, tanker.Golds);
+                Play.Do("click TakeWeekReward", "click WeekEvent");
+                Assert.Equal(golds + 100, Rc.Instance.Golds);
+                Assert.Contains("selfPos \"--\"", Play.Screen());
+            }
+            finally
+            {
+                Program.Reception.Clock = clock;
+                tanker.Golds = golds;
+                tanker.WeekXp = 1200;
+                Program.Reception.Find("rookie").WeekXp = 700;
+            }
+        }
     }
 }

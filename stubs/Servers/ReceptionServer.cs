@@ -164,7 +164,7 @@ namespace Servers
                         Reply(a, code, new Hashtable { { "m_bSuccess", ok } });
                         return;
                     }
-                case 18: Reply(a, code, new Hashtable()); return;
+                case 18: SendTable(a, new Hashtable { { "weekEvent", WeekEvent(a) } }); Respond(c, code, null); return;
                 case 19:
                     {
                         // Channel, name, message, hours, account: the account may not chat for that many hours.
@@ -236,8 +236,7 @@ namespace Servers
                 { "friends", a.Friends.Select(id => (object)new Hashtable { { "accountId", id }, { "name", m_accounts.First(x => x.Id == id).Name } }).ToArray() },
                 { "items", a.Items.Select(i => (object)new Hashtable { { "id", i[0] }, { "vehicle_id", i[1] }, { "upgrade_armor", i[2] }, { "upgrade_gun", i[3] }, { "upgrade_tower", i[4] }, { "upgrade_engine", i[5] } }).ToArray() },
                 { "activeUpgrade", a.Upgrade == null ? null : new Hashtable { { "type", a.Upgrade[0] }, { "vehicle_id", a.Upgrade[1] }, { "item_id", a.Upgrade[2] }, { "level", a.Upgrade[3] }, { "elapsed", (int)(Clock() - a.UpgradeStart).TotalSeconds } } },
-                { "group", GroupTable(a) },
-                { "weekEvent", WeekEvent(a) }
+                { "group", GroupTable(a) }
             };
             Event(a.Connection, 1, t);
         }
@@ -407,18 +406,42 @@ namespace Servers
             return 0;
         }
 
+        DateTime m_weekEnd;
+
         Hashtable WeekEvent(Account a)
         {
+            // The week ends on Monday: its places are paid, and each player is told once, when asked.
+            if (m_weekEnd == default(DateTime)) m_weekEnd = NextMonday(Clock());
+            if (Clock() >= m_weekEnd) { EndWeek(); m_weekEnd = NextMonday(Clock()); }
             var ranked = m_accounts.Where(x => x.WeekXp > 0).OrderByDescending(x => x.WeekXp).ToList();
             int pos = ranked.IndexOf(a) + 1;
-            // Golds for the first three places, money below them.
-            int reward = pos == 1 ? 100 : pos == 2 ? 50 : pos == 3 ? 25 : -10;
-            return new Hashtable
+            int reward = WeekReward(pos);
+            var t = new Hashtable
             {
                 { "selfPosition", pos }, { "selfXp", a.WeekXp }, { "selfReward", reward }, { "currXp", ranked.Sum(x => x.WeekXp) }, { "maxXp", 10000 },
                 { "oldReward", a.OldReward }, { "oldPosition", a.OldPosition },
                 { "top", ranked.Take(5).Select(x => (object)new Hashtable { { "xp", x.WeekXp }, { "name", x.Name } }).ToArray() }
             };
+            a.OldReward = a.OldPosition = 0;
+            return t;
+        }
+
+        /// <summary>Golds for the first three places, money below them.</summary>
+        static int WeekReward(int pos) => pos == 1 ? 100 : pos == 2 ? 50 : pos == 3 ? 25 : -10;
+
+        static DateTime NextMonday(DateTime d) => d.Date.AddDays(7 - ((int)d.DayOfWeek + 6) % 7);
+
+        void EndWeek()
+        {
+            var ranked = m_accounts.Where(x => x.WeekXp > 0).OrderByDescending(x => x.WeekXp).ToList();
+            for (int i = 0; i < ranked.Count; i++)
+            {
+                var x = ranked[i];
+                x.OldPosition = i + 1;
+                x.OldReward = WeekReward(i + 1);
+                if (x.OldReward > 0) x.Golds += x.OldReward; else x.Money -= x.OldReward;
+            }
+            foreach (var x in m_accounts) x.WeekXp = 0;
         }
     }
 }
