@@ -1,7 +1,8 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
 // reception server, money through the store), the lack-of-currency dialogs that lead to it, and
 // the daily rewards calendar with its claim and tooltips, the rewarded-ads button and the gift it
-// brings, the thimble draw of a vehicle, and the weekly experience event.
+// brings, the thimble draw of a vehicle, the weekly experience event, and the messages box that
+// holds the blinking ads and gift buttons, and the blinking unread-messages badge.
 using System.Linq;
 using UI;
 using UI.DailyRewards;
@@ -22,8 +23,15 @@ namespace Example
             screen.m_buyGoldsDlgPref = BuyCoinsPrefab();
             BuildDailyRewards(screen);
 
+            var box = Wiring.Child(screen.transform, "MessageBox").AddComponent<MessageBox>();
+            box.m_messages = Wiring.Child(box.transform, "Messages").transform;
             screen.m_showAds.gameObject.AddComponent<Image>();
+            screen.m_giftBtn.gameObject.AddComponent<Image>();
             screen.m_giftBtn.onClick.AddListener(screen.OnOpenRewardDlg);
+            var blink = screen.m_giftBtn.gameObject.AddComponent<AnimateBtn>();
+            blink.m_animSprite = Sprite.Create("GiftLit");
+            screen.m_showAds.transform.SetParent(box.m_messages, false);
+            screen.m_giftBtn.transform.SetParent(box.m_messages, false);
             var reward = screen.m_rewardDlg;
             reward.m_openBtn.onClick.AddListener(reward.OnPressOpen);
             reward.m_closeDlgBtn.onClick.AddListener(screen.OnCloseRewardDlg);
@@ -55,6 +63,9 @@ namespace Example
                 t.transform.SetParent(view.m_rewardDlg, false);
             Wiring.Button(view.m_rewardDlg, "TakeWeekReward", view.OnPressCloseRewardDlg);
             Wiring.Button(view.transform, "WeekEvent", list.OnPressShowWeekEventDlg);
+            var mark = list.m_messagesView.gameObject.AddComponent<Utils.AnimationHide>();
+            mark.m_fTime = 0.5f;
+            mark.m_content = Wiring.Label(list.m_messagesView, "NewMessages", "new messages").transform;
         }
 
         /// <summary>The vehicle draw behind the screen's try-buy button: three thimbles, tapped by name.</summary>

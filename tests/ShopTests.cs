@@ -123,5 +123,38 @@ namespace Tests
                 Program.Reception.Find("rookie").WeekXp = 700;
             }
         }
+
+        [Fact]
+        public void ModalDialogsStackWaitingIndicatorAnimatesAndMessagesBlink()
+        {
+            Play.Servers();
+            Program.Reception.Find("tanker").Unread.Add("Rookie: hi");
+            var tanker = Login(300);
+            var ui = UIManager.Instance();
+            ui.ShowProcess();
+            Play.Do("wait 0.3");
+            Assert.Matches("Process\n *text \".+\\.\"", Play.Screen());
+            ui.HideProcess();
+            Assert.False(Play.Shows("Process"));
+            ui.ShowDialogOfLackCoins(1000);
+            ui.ShowDialogOfLackCubes(2000);
+            Play.Do("wait 0.5");
+            ui.CloseCurrentModalWindow();
+            Play.Do("wait 0.5");
+            Assert.Contains("needCount \" / 1000\"", Play.Screen());
+            Assert.DoesNotContain("/ 2000", Play.Screen());
+            Play.Do("click No");
+            Assert.False(Play.Shows("ModalWindow"), Play.Screen());
+
+            Assert.True(Play.Until(() => Play.Shows("NewMessages")) && Play.Until(() => !Play.Shows("NewMessages")), Play.Screen());
+            tanker.Unread.Clear();
+            Assert.True(Play.Until(() => Play.Shows("showAds")));
+            Play.Do("click showAds");
+            Assert.True(Play.Until(() => Play.Shows("giftBtn")));
+            var gift = Program.Find<AnimateBtn>("giftBtn");
+            Assert.True(Play.Until(() => gift.GetComponent<UnityEngine.UI.Image>().sprite == gift.m_animSprite));
+            Play.Do("click giftBtn", "click openBtn", "wait 2.5", "click closeDlgBtn");
+            Assert.False(Play.Shows("Messages"), Play.Screen());
+        }
     }
 }
