@@ -74,11 +74,14 @@ namespace Tests
             Play.Do("click showAds");
             Assert.True(Play.Until(() => Play.Shows("giftBtn") && !Play.Shows("showAds")), Play.Screen());
             Assert.Equal(golds + 10, tanker.Golds);
+            var gift = Program.Find<AnimateBtn>("giftBtn");
+            Assert.True(Play.Until(() => gift.GetComponent<UnityEngine.UI.Image>().sprite == gift.m_animSprite));
             Play.Do("click giftBtn", "click openBtn", "wait 2");
             Assert.Contains("goldsCount \"10\"", Play.Screen());
             Assert.Equal(golds + 10, Rc.Instance.Golds);
             Play.Do("click closeDlgBtn");
-            Assert.False(Play.Shows("rewardDlg") || Play.Shows("giftBtn"), Play.Screen());
+            // With neither button left, the messages box hides.
+            Assert.False(Play.Shows("rewardDlg") || Play.Shows("Messages"), Play.Screen());
         }
 
         [Fact]
@@ -125,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ModalDialogsStackWaitingIndicatorAnimatesAndMessagesBlink()
+        public void ModalDialogsStackWaitingIndicatorAnimatesUnreadBadgeBlinks()
         {
             Play.Servers();
             Program.Reception.Find("tanker").Unread.Add("Rookie: hi");
@@ -148,13 +151,6 @@ namespace Tests
 
             Assert.True(Play.Until(() => Play.Shows("NewMessages")) && Play.Until(() => !Play.Shows("NewMessages")), Play.Screen());
             tanker.Unread.Clear();
-            Assert.True(Play.Until(() => Play.Shows("showAds")));
-            Play.Do("click showAds");
-            Assert.True(Play.Until(() => Play.Shows("giftBtn")));
-            var gift = Program.Find<AnimateBtn>("giftBtn");
-            Assert.True(Play.Until(() => gift.GetComponent<UnityEngine.UI.Image>().sprite == gift.m_animSprite));
-            Play.Do("click giftBtn", "click openBtn", "wait 2.5", "click closeDlgBtn");
-            Assert.False(Play.Shows("Messages"), Play.Screen());
         }
     }
 }
