@@ -1,8 +1,8 @@
 // The hangar's shop, reward and event dialogs: the currency shop (golds for money through the
-// reception server, money through the store), the lack-of-currency dialogs that lead to it, and
-// the daily rewards calendar with its claim and tooltips, the rewarded-ads button and the gift it
-// brings, the thimble draw of a vehicle, the weekly experience event, and the messages box that
-// holds the blinking ads and gift buttons, and the blinking unread-messages badge.
+// reception server, money through the store) that the lack-of-currency dialogs lead to, the daily
+// rewards calendar with its claim and tooltips, the rewarded-ads button and its gift, the thimble
+// draw of a vehicle, the weekly experience event, a messages box that holds the blinking ads and
+// gift buttons, and the blinking unread-messages badge.
 using System.Linq;
 using UI;
 using UI.DailyRewards;
