@@ -23,6 +23,9 @@ namespace Example
             var hangar = Wiring.Add<HangarController>(canvas, "Hangar", 2);
             BuildBalances(screen);
             BuildSlots(hangar.m_slots);
+            Name(hangar.m_changeSlotButton, "Vehicles", hangar.OnChangeSlotsButton);
+            Name(hangar.m_backButton, "Back", hangar.Back);
+            BuildVehicleList(hangar.m_vehicleLevelController);
             foreach (var hidden in new Component[] { screen.m_rewardDlg, screen.m_changeNameDlg, screen.m_social, screen.m_dailyRewards, screen.m_migrateWindow,
                 hangar.m_upgradeController, hangar.m_vehicleLevelController, hangar.m_backButton })
                 hidden.gameObject.SetActive(false);
@@ -62,6 +65,51 @@ namespace Example
             foreach (var hidden in new Component[] { slot.m_buyContent, card.transform, slot.m_emptyContent, slot.m_selectContent })
                 hidden.gameObject.SetActive(false);
             slots.m_slotPrefab = slot.gameObject;
+        }
+
+        /// <summary>The vehicle list: a tab per level group, a card per vehicle and the info card with its buy and load buttons.</summary>
+        static void BuildVehicleList(VehicleLevelListContoller list)
+        {
+            var tab = Wiring.Prefab<Button>("Tab");
+            tab.gameObject.AddComponent<NameAfterText>().m_text = Wiring.Label(tab.transform, "Label", "");
+            list.m_tabPrefab = tab.gameObject;
+
+            var card = Wiring.Prefab<VehicleLevelGroupInfoView>("VehicleCard", 1);
+            foreach (var c in new Component[] { card.m_normalNameText, card.m_normalLevelText, card.m_priceContent, card.m_infoButton })
+                c.transform.SetParent(card.m_normalContainer, false);
+            foreach (var c in new Component[] { card.m_coinsIcon, card.m_moneyIcon, card.m_priceText })
+                c.transform.SetParent(card.m_priceContent, false);
+            card.m_lockedNameText.transform.SetParent(card.m_lockedContainer, false);
+            card.m_lockedLevelText.transform.SetParent(card.m_lockedLevelContainer, false);
+            Wiring.Label(card.m_coinsIcon, "Coins", "coins");
+            Wiring.Label(card.m_moneyIcon, "Cubes", "cubes");
+            Wiring.Label(card.m_selectedContent, "InSlot", "in a slot");
+            card.m_infoButton.gameObject.AddComponent<NameAfterText>().m_text = card.m_normalNameText;
+            foreach (var hidden in new Component[] { card.m_selectedContent, card.m_lockedContainer, card.m_lockedLevelContainer })
+                hidden.gameObject.SetActive(false);
+            list.m_vehicleInfoPrefab = card.gameObject;
+
+            var info = Wiring.Prefab<VehicleInfoView>("VehicleInfo", 2);
+            Name(info.m_priceButton, "Buy", info.OnBuyVehicle);
+            Name(info.m_loadButton, "Load", info.OnChangeSlot);
+            var price = Wiring.Child(info.m_priceButton.transform, "Price").transform;
+            foreach (var c in new Component[] { info.m_coinsIcon, info.m_cubesIcon, info.m_priceText })
+                c.transform.SetParent(price, false);
+            Wiring.Label(info.m_coinsIcon.transform, "Coins", "coins");
+            Wiring.Label(info.m_cubesIcon.transform, "Cubes", "cubes");
+            Wiring.Add<TankRoleParamsView>(info.transform, "RoleParams", 1);
+            list.m_tankInfoPrefab = info.gameObject;
+        }
+
+        /// <summary>Names its object after the first word of a text that the scripts fill, so that `click` finds each copy of a list's prefab.</summary>
+        public class NameAfterText : MonoBehaviour
+        {
+            public Text m_text;
+
+            void Update()
+            {
+                if (m_text.text.Length > 0) name = m_text.text.Split(' ')[0];
+            }
         }
 
         /// <summary>The shop, reward and event dialogs of the hangar, in Scenes.Shop.cs.</summary>

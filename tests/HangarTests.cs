@@ -44,5 +44,24 @@ namespace Tests
             Assert.Equal(2, a.Slots.Count);
             Assert.Equal(100, a.Money);
         }
+
+        [Fact]
+        public void VehicleListShowsLevelGroupsBuysAVehicleAndLoadsItIntoASlot()
+        {
+            var a = Login("Collector", 200, 300);
+            Play.Do("click BuySlot", "click EmptySlot", "click Vehicles");
+            Assert.True(Play.Until(() => Play.Shows("Hunter")), Play.Screen());
+            Assert.Contains("priceText \"150\"", Play.Screen());
+            Play.Do("click Hunter", "click Buy");
+            Assert.True(Play.Until(() => a.Golds == 50 && Play.Screen().Contains("Golds \"50\"") && !Play.Screen().Contains("priceText \"150\"")), Play.Screen());
+            Play.Do("click Hunter", "click Load");
+            Assert.True(Play.Until(() => a.Slots[1] == 3 && Play.Screen().Contains("name \"Hunter\"")), Play.Screen());
+            // A vehicle above the player's level cannot be bought; its card compares it with the slot's; higher groups are locked.
+            Play.Do("click Guardian");
+            Assert.Contains("Buy [button] (disabled)", Play.Screen());
+            Assert.Contains("rpHpValueAdd \"+150\"", Play.Screen());
+            Play.Do("click ModalWindow", "click 5-6");
+            Assert.True(Play.Until(() => Play.Screen().Contains("lockedNameText \"Colossus\"")), Play.Screen());
+        }
     }
 }

@@ -88,6 +88,15 @@ namespace UI
                 m_velocity.UpdateView(item.upgrade_engine.Value < 0 ? Mathf.Abs(item.upgrade_engine.Value) - 1 : item.upgrade_engine.Value, EUpgradeType.Speed, data.speed.Value);
             }
 
+            // The role parameters compare this vehicle with the one in the selected hangar slot.
+            var roleParams = GetComponentInChildren<TankRoleParamsView>();
+            if (roleParams != null)
+            {
+                roleParams.CurrVehicle = data;
+                roleParams.DiffVehicle = HangarController.CurrentVehicleId > 0 ? StaticDb.Instance.vehicle[HangarController.CurrentVehicleId] : data;
+                roleParams.UpdateView();
+            }
+
             CheckForPrice();
         }
 
