@@ -69,7 +69,7 @@ namespace Example
                 yield return line;
         }
 
-        /// <summary>click NAME | type NAME TEXT | toggle NAME on|off | select NAME INDEX | wait SECONDS | until SCENE | show</summary>
+        /// <summary>click NAME | type NAME TEXT | toggle NAME on|off | select NAME INDEX | touch STICK X Y [Z W] | wait SECONDS | until SCENE | show</summary>
         public static void Run(string cmd)
         {
             var p = cmd.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -85,6 +85,10 @@ namespace Example
                     var d = Find<Dropdown>(p[1]);
                     if (!d.IsInteractable()) throw new InvalidOperationException(p[1] + " is locked");
                     d.value = int.Parse(p[2]);
+                    break;
+                case "touch":
+                    var v = (p[2] + " 0 0 0").Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    Find<Utils.Joystick.Joystick>(p[1]).Touch(new Vector4(v[0], v[1], v[2], v[3]));
                     break;
                 case "wait": Step(float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture)); return;
                 case "until":

@@ -69,7 +69,8 @@ namespace Tests
             finally
             {
                 RcClient.Instance.Rc.OnChangeGroupState -= onState;
-                Play.Do("click ExitGroup");
+                // The start has taken the leader from the hangar to the lobby.
+                MMO.Client.Unity.Operations.Cl2Rc_GroupAction.SendRequest(RcClient.Instance.Rc, MMO.Common.Operations.EGroupAction.Exit, null);
             }
             Assert.True(Play.Until(() => RcClient.Instance.Rc.Group == null));
         }

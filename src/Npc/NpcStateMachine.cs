@@ -42,14 +42,13 @@ namespace Npc
         }
 
         /// <summary>
-        /// Exit runs on the state that was current before the one being replaced, so each state's
-        /// Exit comes one change after it is left. An unregistered id leaves no current state, and
-        /// Update then does nothing until the next valid change.
+        /// Exit runs on the state being left, then Enter on the new one. An unregistered id leaves
+        /// no current state, and Update then does nothing until the next valid change.
         /// </summary>
         public void ChangeState(byte stateId)
         {
-            if (m_previousState != null)
-                m_previousState.Exit();
+            if (m_currentState != null)
+                m_currentState.Exit();
             m_previousState = m_currentState;
 
             m_currentState = null;

@@ -125,6 +125,8 @@ namespace UnityEngine
             float[] o = { r.origin.x, r.origin.y, r.origin.z }, d = { r.direction.x, r.direction.y, r.direction.z };
             float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
             dist = 0;
+            // As in the engine, a ray that starts inside a collider does not hit it.
+            if (o[0] >= lo[0] && o[0] <= hi[0] && o[1] >= lo[1] && o[1] <= hi[1] && o[2] >= lo[2] && o[2] <= hi[2]) return false;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(d[i]) < 1e-8f) { if (o[i] < lo[i] || o[i] > hi[i]) return false; continue; }

@@ -51,6 +51,8 @@ namespace Servers
         /// <summary>The game server that matches are handed to, and its level.</summary>
         public string GameServerAddress;
         public string LevelName = "Level1";
+        /// <summary>Hands the player (name, vehicle) over to the game server before it is sent there.</summary>
+        public Action<string, int> OnGameRequest;
         /// <summary>Now, as the server sees it; tests move it.</summary>
         public Func<DateTime> Clock = () => DateTime.UtcNow;
 
@@ -131,6 +133,7 @@ namespace Servers
                 case 6: TryMigrate(a, (string)Arg(2)); Respond(c, code, null); return;
                 case 7:
                     Respond(c, code, null);
+                    OnGameRequest?.Invoke(a.Name, (int)Arg(0));
                     if (GameServerAddress != null)
                         Event(c, 4, new Hashtable { { "host", GameServerAddress }, { "level", LevelName } });
                     return;
