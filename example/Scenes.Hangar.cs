@@ -11,6 +11,7 @@ namespace Example
         static partial void RegisterHangar()
         {
             Host.RegisterScene("MainHangar", BuildHangar);
+            Host.RegisterScene("SaleRoom", BuildSaleRoom);
         }
 
         static void BuildHangar()
@@ -20,6 +21,7 @@ namespace Example
             screen.m_optionsDlgPref = OptionsPrefab().transform;
             Wiring.Button(screen.m_header, "Battle", screen.OnPressStartBtn);
             Wiring.Button(screen.m_header, "Options", screen.OnShowOptionsDlg);
+            Wiring.Button(screen.m_header, "SaleRoom", () => Application.LoadLevel("SaleRoom"));
             var hangar = Wiring.Add<HangarController>(canvas, "Hangar", 2);
             BuildBalances(screen);
             BuildSlots(hangar.m_slots);
@@ -31,6 +33,17 @@ namespace Example
                 hidden.gameObject.SetActive(false);
             BuildShop(screen, hangar);
             BuildSocial(screen, hangar);
+        }
+
+        /// <summary>The sale room: the vehicle on sale with its price, buy and exit, and the currency dialog it opens when the balance is short.</summary>
+        static void BuildSaleRoom()
+        {
+            var room = Wiring.Add<SaleRoomScreen>(Common(), "SaleRoomScreen", 1);
+            Wiring.Button(room.transform, "BuySale", room.OnPressBuy);
+            Wiring.Button(room.transform, "ExitSale", room.OnPressExit);
+            var dlg = Wiring.Prefab<BuyCoinsDlg>("BuyMoneyDlg", 1);
+            Wiring.Button(dlg.transform, "CloseBuyMoney", dlg.OnPressExit);
+            room.m_buyMoneyDlgPref = dlg.transform;
         }
 
         /// <summary>The balances in the header, and the info bar over the screen's name, level and experience.</summary>

@@ -1,6 +1,7 @@
 using Example;
 using Servers;
 using UI;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -62,6 +63,22 @@ namespace Tests
             Assert.Contains("rpHpValueAdd \"+150\"", Play.Screen());
             Play.Do("click ModalWindow", "click 5-6");
             Assert.True(Play.Until(() => Play.Screen().Contains("lockedNameText \"Colossus\"")), Play.Screen());
+        }
+
+        [Fact]
+        public void SaleRoomSellsItsVehicleForMoneyAndOffersTheCurrencyShopWhenShort()
+        {
+            var poor = Login("Poor", 0, 100);
+            Play.Do("click SaleRoom", "until SaleRoom");
+            Assert.Contains("price \"120\"", Play.Screen());
+            Play.Do("click BuySale");
+            Assert.True(Play.Shows("BuyMoneyDlg") && Host.ActiveScene == "SaleRoom");
+            Assert.Single(poor.Items);
+
+            var a = Login("Saver", 0, 300);
+            Play.Do("click SaleRoom", "until SaleRoom", "click BuySale", "until MainHangar");
+            Assert.Contains(a.Items, i => i[1] == 42);
+            Assert.True(Play.Until(() => Play.Screen().Contains("Money \"180\"")), Play.Screen());
         }
     }
 }
