@@ -1,6 +1,8 @@
 // The hangar scene ("MainHangar"): the character screen with its header, balances and dialogs,
 // and the hangar with its vehicle slots, arsenal and vehicle list.
+using MMO.Common.Operations;
 using UI;
+using UI.Arsenal;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,17 +24,46 @@ namespace Example
             Wiring.Button(screen.m_header, "Battle", screen.OnPressStartBtn);
             Wiring.Button(screen.m_header, "Options", screen.OnShowOptionsDlg);
             Wiring.Button(screen.m_header, "SaleRoom", () => Application.LoadLevel("SaleRoom"));
-            var hangar = Wiring.Add<HangarController>(canvas, "Hangar", 2);
+            var hangar = Wiring.Child(canvas, "Hangar").AddComponent<HangarController>();
+            hangar.m_upgradeController = BuildArsenal(hangar);
+            Wiring.Fill(hangar, 2);
             BuildBalances(screen);
             BuildSlots(hangar.m_slots);
             Name(hangar.m_changeSlotButton, "Vehicles", hangar.OnChangeSlotsButton);
             Name(hangar.m_backButton, "Back", hangar.Back);
+            Name(hangar.m_upgradeButton, "Upgrade", hangar.OnUpgradeButton);
             BuildVehicleList(hangar.m_vehicleLevelController);
             foreach (var hidden in new Component[] { screen.m_rewardDlg, screen.m_changeNameDlg, screen.m_social, screen.m_dailyRewards, screen.m_migrateWindow,
                 hangar.m_upgradeController, hangar.m_vehicleLevelController, hangar.m_backButton })
                 hidden.gameObject.SetActive(false);
             BuildShop(screen, hangar);
             BuildSocial(screen, hangar);
+        }
+
+        /// <summary>The arsenal: the tank's stats, a button per upgrade with its timer, and the upgrade's start, countdown and pay-to-finish panels.</summary>
+        static UpgradesController BuildArsenal(HangarController hangar)
+        {
+            var arsenal = Wiring.Child(hangar.transform, "Arsenal").AddComponent<UpgradesController>();
+            arsenal.m_hangarController = hangar;
+            var current = Wiring.Prefab<CurrentUpgradeInfoView>("CurrentUpgrade", 1);
+            current.m_toCurrentUprgadeButton.name = "ToCurrentUpgrade";
+            arsenal.m_currentUpgradeModal = current.gameObject;
+            Wiring.Fill(arsenal, 3);
+            UnityEngine.Events.UnityAction[] select = { arsenal.OnPressSelectArmor, arsenal.OnPressSelectCannon, arsenal.OnPressSelectTower, arsenal.OnPressSelectEngine };
+            for (int i = 0; i < 4; i++)
+            {
+                arsenal.m_upgradeButtons[i].m_eType = (EUpgradeType)i;
+                Wiring.Button(arsenal.m_upgradeButtons[i].transform, ((EUpgradeType)i).ToString(), select[i]);
+            }
+            var view = arsenal.m_upgradeInfoView;
+            Name(view.m_buttonStartUpgrade, "StartUpgrade", view.PressStartUpgrade);
+            Name(view.m_buttonAccelerateUpgrade, "PayToFinish", view.PressEndUpgrade);
+            foreach (var c in new Component[] { view.m_buttonStartUpgrade, view.m_iconPrice, view.m_startPrice, view.m_startTime })
+                c.transform.SetParent(view.m_startContent, false);
+            foreach (var c in new Component[] { view.m_buttonAccelerateUpgrade, view.m_acceleratePrice, view.m_progressTime })
+                c.transform.SetParent(view.m_progressContent, false);
+            Wiring.Label(view.m_doneContent, "MaxLevel", "max");
+            return arsenal;
         }
 
         /// <summary>The sale room: the vehicle on sale with its price, buy and exit, and the currency dialog it opens when the balance is short.</summary>

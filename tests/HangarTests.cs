@@ -1,3 +1,4 @@
+using System;
 using Example;
 using Servers;
 using UI;
@@ -39,7 +40,7 @@ namespace Tests
             Assert.Equal(new[] { 2, -1 }, a.Slots);
             Play.Do("click EmptySlot");
             Assert.Equal(1, HangarController.SelectedSlot);
-            Assert.Contains("upgradeButton [button] (disabled)", Play.Screen());
+            Assert.Contains("Upgrade [button] (disabled)", Play.Screen());
             Play.Do("click BuySlot");
             Assert.Contains("needCount \" / 200\"", Play.Screen());
             Assert.Equal(2, a.Slots.Count);
@@ -79,6 +80,34 @@ namespace Tests
             Play.Do("click SaleRoom", "until SaleRoom", "click BuySale", "until MainHangar");
             Assert.Contains(a.Items, i => i[1] == 42);
             Assert.True(Play.Until(() => Play.Screen().Contains("Money \"180\"")), Play.Screen());
+        }
+
+        [Fact]
+        public void ArsenalStartsAnUpgradeCountsDownAndFinishesItPaidOrInTime()
+        {
+            var a = Login("Mechanic", 0, 300);
+            // The server's account state resets the countdown to its own clock: let the move offer's state come first.
+            Play.Do("wait 3", "click Upgrade");
+            Assert.Contains("startPrice \"10\"", Play.Screen());
+            Play.Do("click StartUpgrade", "wait 2");
+            Assert.Contains("progressTime \"00:58\"", Play.Screen());
+            Assert.Contains("timer \"00:58\"", Play.Screen());
+            Assert.Equal(290, a.Money);
+            Play.Do("click PayToFinish");
+            Assert.True(Play.Until(() => Play.Shows("UpgradeNotification") && Play.Screen().Contains("startPrice \"20\"")), Play.Screen());
+            Assert.Equal(new[] { 289, 1 }, new[] { a.Money, a.Items[0][2] });
+
+            // Run out of time, the upgrade finishes by itself.
+            Play.Do("click closeButton", "click Gun", "click StartUpgrade");
+            var clock = Program.Reception.Clock;
+            Program.Reception.Clock = () => DateTime.UtcNow.AddSeconds(61);
+            Host.FrameTime = 0.5f;
+            try
+            {
+                Play.Do("wait 62");
+                Assert.True(Play.Until(() => a.Upgrade == null && a.Items[0][3] == 1 && Play.Shows("UpgradeNotification")), Play.Screen());
+            }
+            finally { Program.Reception.Clock = clock; Host.FrameTime = 0.02f; }
         }
     }
 }

@@ -141,14 +141,16 @@ namespace UnityEngine
             if (b.gameObject.m_asset || !b.gameObject.activeInHierarchy || b.m_awoken) return;
             b.m_awoken = true;
             Call(b, "Awake");
-            if (b.m_enabled && !b.m_destroyed && b.gameObject.activeInHierarchy) { Call(b, "OnEnable"); s_toStart.Add(b); }
+            if (b.m_enabled && !b.m_destroyed && b.gameObject.activeInHierarchy) { b.m_live = true; Call(b, "OnEnable"); s_toStart.Add(b); }
         }
         internal static void Enable(Behaviour c)
         {
             if (!(c is MonoBehaviour b) || b.m_destroyed) return;
             if (s_defer > 0 && !b.m_awoken) { if (!s_pendingAwake.Contains(b)) s_pendingAwake.Add(b); return; }
             if (!b.m_awoken) { DoAwake(b); return; }
-            if (!b.m_enabled) return;
+            // An object enabled again inside its parent's activation is not enabled twice.
+            if (!b.m_enabled || b.m_live) return;
+            b.m_live = true;
             Call(b, "OnEnable");
             if (!b.m_started) s_toStart.Add(b);
         }
@@ -156,7 +158,8 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour b) || !b.m_awoken) return;
             if (objectDeactivated) b.StopAllCoroutines();
-            if (objectDeactivated && !b.m_enabled) return;
+            if (objectDeactivated && !b.m_enabled || !b.m_live) return;
+            b.m_live = false;
             Call(b, "OnDisable");
         }
 

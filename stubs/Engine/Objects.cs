@@ -270,6 +270,8 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
         internal readonly List<(string method, float time, float repeat)> m_invokes = new List<(string, float, float)>();
         internal bool m_awoken, m_started;
+        /// <summary>Between OnEnable and OnDisable.</summary>
+        internal bool m_live;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) =>
