@@ -29,6 +29,7 @@ namespace Tests
             Assert.Contains("Money \"7\"", screen);
             Assert.Contains("levelName \"2\"", screen);
             Assert.Contains("xpValue \"1500 / 2500\"", screen);
+            Assert.True(Play.Shows("Tank2"));
         }
 
         [Fact]
@@ -57,7 +58,7 @@ namespace Tests
             Play.Do("click Hunter", "click Buy");
             Assert.True(Play.Until(() => a.Golds == 50 && Play.Screen().Contains("Golds \"50\"") && !Play.Screen().Contains("priceText \"150\"")), Play.Screen());
             Play.Do("click Hunter", "click Load");
-            Assert.True(Play.Until(() => a.Slots[1] == 3 && Play.Screen().Contains("name \"Hunter\"")), Play.Screen());
+            Assert.True(Play.Until(() => a.Slots[1] == 3 && Play.Screen().Contains("name \"Hunter\"") && Play.Shows("Tank3")), Play.Screen());
             // A vehicle above the player's level cannot be bought; its card compares it with the slot's; higher groups are locked.
             Play.Do("click Guardian");
             Assert.Contains("Buy [button] (disabled)", Play.Screen());
