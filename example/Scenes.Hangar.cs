@@ -1,5 +1,5 @@
 // The hangar scene ("MainHangar"): the character screen with its header, balances and dialogs,
-// and the hangar with its vehicle slots, arsenal and vehicle list.
+// and the hangar with its vehicle slots, arsenal and vehicle list; and the sale room ("SaleRoom").
 using MMO.Common.Operations;
 using UI;
 using UI.Arsenal;

@@ -101,6 +101,7 @@ namespace Tests
             // Run out of time, the upgrade finishes by itself.
             Play.Do("click closeButton", "click Gun", "click StartUpgrade");
             var clock = Program.Reception.Clock;
+            float frame = Host.FrameTime;
             Program.Reception.Clock = () => DateTime.UtcNow.AddSeconds(61);
             Host.FrameTime = 0.5f;
             try
@@ -108,7 +109,7 @@ namespace Tests
                 Play.Do("wait 62");
                 Assert.True(Play.Until(() => a.Upgrade == null && a.Items[0][3] == 1 && Play.Shows("UpgradeNotification")), Play.Screen());
             }
-            finally { Program.Reception.Clock = clock; Host.FrameTime = 0.02f; }
+            finally { Program.Reception.Clock = clock; Host.FrameTime = frame; }
         }
     }
 }
