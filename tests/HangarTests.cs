@@ -1,6 +1,8 @@
+using System;
 using Example;
 using Servers;
 using UI;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -27,6 +29,7 @@ namespace Tests
             Assert.Contains("Money \"7\"", screen);
             Assert.Contains("levelName \"2\"", screen);
             Assert.Contains("xpValue \"1500 / 2500\"", screen);
+            Assert.True(Play.Shows("Tank2"));
         }
 
         [Fact]
@@ -38,7 +41,7 @@ namespace Tests
             Assert.Equal(new[] { 2, -1 }, a.Slots);
             Play.Do("click EmptySlot");
             Assert.Equal(1, HangarController.SelectedSlot);
-            Assert.Contains("upgradeButton [button] (disabled)", Play.Screen());
+            Assert.Contains("Upgrade [button] (disabled)", Play.Screen());
             Play.Do("click BuySlot");
             Assert.Contains("needCount \" / 200\"", Play.Screen());
             Assert.Equal(2, a.Slots.Count);
@@ -55,13 +58,58 @@ namespace Tests
             Play.Do("click Hunter", "click Buy");
             Assert.True(Play.Until(() => a.Golds == 50 && Play.Screen().Contains("Golds \"50\"") && !Play.Screen().Contains("priceText \"150\"")), Play.Screen());
             Play.Do("click Hunter", "click Load");
-            Assert.True(Play.Until(() => a.Slots[1] == 3 && Play.Screen().Contains("name \"Hunter\"")), Play.Screen());
+            Assert.True(Play.Until(() => a.Slots[1] == 3 && Play.Screen().Contains("name \"Hunter\"") && Play.Shows("Tank3")), Play.Screen());
             // A vehicle above the player's level cannot be bought; its card compares it with the slot's; higher groups are locked.
             Play.Do("click Guardian");
             Assert.Contains("Buy [button] (disabled)", Play.Screen());
             Assert.Contains("rpHpValueAdd \"+150\"", Play.Screen());
             Play.Do("click ModalWindow", "click 5-6");
             Assert.True(Play.Until(() => Play.Screen().Contains("lockedNameText \"Colossus\"")), Play.Screen());
+        }
+
+        [Fact]
+        public void SaleRoomSellsItsVehicleForMoneyAndOffersTheCurrencyShopWhenShort()
+        {
+            var poor = Login("Poor", 0, 100);
+            Play.Do("click SaleRoom", "until SaleRoom");
+            Assert.Contains("price \"120\"", Play.Screen());
+            Play.Do("click BuySale");
+            Assert.True(Play.Shows("BuyMoneyDlg") && Host.ActiveScene == "SaleRoom");
+            Assert.Single(poor.Items);
+
+            var a = Login("Saver", 0, 300);
+            Play.Do("click SaleRoom", "until SaleRoom", "click BuySale", "until MainHangar");
+            Assert.Contains(a.Items, i => i[1] == 42);
+            Assert.True(Play.Until(() => Play.Screen().Contains("Money \"180\"")), Play.Screen());
+        }
+
+        [Fact]
+        public void ArsenalStartsAnUpgradeCountsDownAndFinishesItPaidOrInTime()
+        {
+            var a = Login("Mechanic", 0, 300);
+            // The server's account state resets the countdown to its own clock: let the move offer's state come first.
+            Play.Do("wait 3", "click Upgrade");
+            Assert.Contains("startPrice \"10\"", Play.Screen());
+            Play.Do("click StartUpgrade", "wait 2");
+            Assert.Contains("progressTime \"00:58\"", Play.Screen());
+            Assert.Contains("timer \"00:58\"", Play.Screen());
+            Assert.Equal(290, a.Money);
+            Play.Do("click PayToFinish");
+            Assert.True(Play.Until(() => Play.Shows("UpgradeNotification") && Play.Screen().Contains("startPrice \"20\"")), Play.Screen());
+            Assert.Equal(new[] { 289, 1 }, new[] { a.Money, a.Items[0][2] });
+
+            // Run out of time, the upgrade finishes by itself.
+            Play.Do("click closeButton", "click Gun", "click StartUpgrade");
+            var clock = Program.Reception.Clock;
+            float frame = Host.FrameTime;
+            Program.Reception.Clock = () => DateTime.UtcNow.AddSeconds(61);
+            Host.FrameTime = 0.5f;
+            try
+            {
+                Play.Do("wait 62");
+                Assert.True(Play.Until(() => a.Upgrade == null && a.Items[0][3] == 1 && Play.Shows("UpgradeNotification")), Play.Screen());
+            }
+            finally { Program.Reception.Clock = clock; Host.FrameTime = frame; }
         }
     }
 }
