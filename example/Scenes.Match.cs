@@ -175,7 +175,7 @@ namespace Example
 
         void Foreign(Item item, Item avatar)
         {
-            var go = new GameObject("Tank" + item.Id);
+            var go = new GameObject("Foreign" + item.Id);
             go.SetActive(false);
             var marker = go.AddComponent<SimpleElement>();
             marker.m_eType = avatar != null && avatar.Team == item.Team ? ETileType.Friend : ETileType.Enemy;

@@ -37,6 +37,10 @@ namespace Servers
         readonly Queue<KeyValuePair<string, int>> m_expected = new Queue<KeyValuePair<string, int>>();
         readonly System.Threading.Timer m_timer;
 
+        /// <summary>Now, as the server sees it: the host may run the game's clock faster than real time.</summary>
+        public Func<DateTime> Clock = () => DateTime.UtcNow;
+        /// <summary>The match of the latest connection.</summary>
+        public Match Current;
         public int RespawnDelay = 5;
         public float ShieldTime = 5f;
         /// <summary>The computer tank's vehicle.</summary>
@@ -63,7 +67,7 @@ namespace Servers
         protected override void OnConnect(Connection c, string application)
         {
             var player = m_expected.Count > 0 ? m_expected.Dequeue() : new KeyValuePair<string, int>("Player", 2);
-            var m = new Match { Connection = c };
+            var m = Current = new Match { Connection = c };
             c.State = m;
             Add(m, "my", player.Key, 1, player.Value, new float[] { 0, 0.25f, 0 }, 0);
             Add(m, "npc", "NPC.NAME.1", 2, NpcVehicle, new float[] { 0, 0.25f, 35 }, 180);
@@ -163,7 +167,7 @@ namespace Servers
         bool Fire(Match m, Item shooter, float[] from, float[] dir, bool alt)
         {
             Vehicle v;
-            var now = DateTime.UtcNow;
+            var now = Clock();
             if (shooter.State != Actual || !m_vehicles.TryGetValue(shooter.VehicleId, out v) || now < shooter.ReadyAt || (alt && shooter.AltCount <= 0))
                 return false;
             shooter.ReadyAt = now.AddSeconds(3.0 / v.AttackSpeed);
@@ -197,7 +201,7 @@ namespace Servers
             SendProps(m, target, "hp");
             if (target.Hp > 0) return;
             target.State = Exploded;
-            target.RespawnAt = DateTime.UtcNow.AddSeconds(RespawnDelay);
+            target.RespawnAt = Clock().AddSeconds(RespawnDelay);
             Send(m, 9, target, new Hashtable { { "state", Exploded }, { "respawn", RespawnDelay } });
             if (target.Kind == "base") return;
             target.Deaths++;
@@ -217,14 +221,14 @@ namespace Servers
             SendProps(m, i, "vehicleId", "move_speed", "hp.max", "hp");
             Send(m, 9, i, new Hashtable { { "state", Actual }, { "pos", i.Pos } });
             i.Shield = m.NextInstance++;
-            i.ShieldUntil = DateTime.UtcNow.AddSeconds(ShieldTime);
+            i.ShieldUntil = Clock().AddSeconds(ShieldTime);
             Send(m, 11, i, new Hashtable { { "added", true }, { "interactor", ShieldInteractor }, { "instance", i.Shield } });
         }
 
         /// <summary>Ten times a second: tanks whose delay has passed respawn, and respawn shields run out.</summary>
         void Tick()
         {
-            var now = DateTime.UtcNow;
+            var now = Clock();
             foreach (var c in Connections.Where(x => x.State is Match))
             {
                 var m = (Match)c.State;
