@@ -22,7 +22,7 @@ namespace Tests
 
         static void Die()
         {
-            Assert.True(Play.Until(() => Play.Shows("RespTimeDlg")) || Play.Until(() => Play.Shows("RespTimeDlg")), Play.Screen());
+            Assert.True(Play.Until(() => Play.Shows("RespTimeDlg")), Play.Screen());
         }
 
         [Fact]
@@ -43,10 +43,74 @@ namespace Tests
             Assert.True(Server("npc").Hp < 350 - 40, Server("npc").Hp.ToString());
             Assert.Equal(2, Server("my").AltCount);
             Die();
-            Assert.False(Play.Shows("Tank2"), string.Join("\n", Debug.Lines.Where(l => l.Contains("Exception"))));
+            Assert.False(Play.Shows("Tank2"));
             Play.Do("click Respawn");
             Assert.True(Play.Until(() => Play.Shows("Tank2") && Play.Shows("Interactor1")), Play.Screen());
             Assert.Equal(300, Server("my").Hp);
+        }
+
+        [Fact]
+        public void RespawnDialogCountsDownSwitchesVehicleAndRespawns()
+        {
+            Enter("gunner", "gunner");
+            Die();
+            Assert.Matches("text \"[1-5]\"\\s+moneyText \"100\"", Play.Screen());
+            Play.Do("click ChangeVehicle", "click Respawn");
+            Assert.True(Play.Until(() => Play.Shows("Tank3") && !Play.Shows("RespTimeDlg")), Play.Screen());
+            Assert.Equal(3, Server("my").VehicleId);
+        }
+
+        [Fact]
+        public void ComputerTankGoesIdleLooksAndAttacks()
+        {
+            Enter();
+            Assert.True(Play.Until(() => Server("npc").Moving), "idle");
+            Assert.True(Play.Until(() => Server("my").Hp < 300 && !Server("npc").Moving), Play.Screen());
+        }
+
+        [Fact]
+        public void LeavingAStateClearsItsTargetButNotTheOneChosenSince()
+        {
+            var machine = new NpcStateMachine(null);
+            machine.RegisterState((byte)NpcStates.Looking, new Chooser(machine));
+            machine.RegisterState((byte)NpcStates.Attack, new NpcAttack(machine));
+            machine.ChangeState((byte)NpcStates.Attack);
+            machine.ChangeState((byte)NpcStates.Looking);
+            machine.m_target = new GameObject("Target").transform;
+            machine.ChangeState((byte)NpcStates.Attack);
+            Assert.NotNull(machine.m_target);
+        }
+
+        class Chooser : NpcState
+        {
+            public Chooser(NpcStateMachine m) : base(m) { }
+            public override void Update() { }
+        }
+
+        [Fact]
+        public void OwnBaseUnderFireSoundsTheAlarmAndTeamSignsFollowTheTeam()
+        {
+            Enter();
+            Assert.True(Play.Shows("Team1Sign") && !Play.Shows("Team2Sign"));
+            Die();
+            var rules = Object.FindObjectOfType<Rules.DestroyBase>();
+            Assert.True(Play.Until(() => rules.m_blueFlagHpView.fillAmount < 1 && rules.m_audioBaseAttaked.isPlaying), Play.Screen());
+            Assert.True(Server("base").Hp < 1000);
+        }
+
+        [Fact]
+        public void HudShowsHpPlatesWeaponsKillsScoresAndMinimap()
+        {
+            Enter();
+            Play.Do("click AltFire");
+            Assert.Contains("bulletsCount \"2\"", Play.Screen());
+            Assert.True(Object.FindObjectOfType<UI.ObjectLable>().m_hpProgress.fillAmount < 1);
+            Assert.True(Play.Shows("PlayerMarker") && Play.Shows("EnemyMarker") && Play.Shows("BaseMarker"));
+            Die();
+            Assert.Contains("progress [bar] 0\n", Play.Screen());
+            Assert.Matches("killer \"NPC.NAME.1\"\\s+target \"Tanker\"", Play.Screen());
+            Play.Do("click Scores");
+            Assert.Matches("myTeamList\\s+TeamRow\\s+name \"Tanker\"\\s+kills \"0\"\\s+death \"1\"", Play.Screen());
         }
     }
 }
