@@ -1,7 +1,7 @@
 // The match scenes: "Lobby", the wait for a game, and the level the reception server names
 // ("Level1"): the rules with the two bases and their hp bars, the player's tank, the joysticks,
 // the HUD (hp bar, weapon slots, kill feed, scoreboard, minimap, respawn dialog), team signs,
-// a lighting area and a turning radar. The level's views are bound to the match's items as the
+// a lighting area and a turning radar. The level's views (and the bullets, from a pool) are bound to the match's items as the
 // game server reports them (MatchItems).
 using System.Collections.Generic;
 using System.Linq;
@@ -97,8 +97,8 @@ namespace Example
                 sign.m_bVisibleIfFriend = true;
             }
             var area = Wiring.Child(null, "LightingArea").AddComponent<LightingArea>();
-            area.transform.position = new Vector3(0, 0, 40);
-            area.m_fRadius = 20;
+            area.transform.position = new Vector3(0, 0, 10);
+            area.m_fRadius = 15;
             area.m_color = new Color(1, 0.5f, 0.2f);
             area.m_fChangeTime = 1;
             var radar = Wiring.Child(rules.m_blueFlag.transform, "Radar").AddComponent<Utils.ConstRotation>();
@@ -150,6 +150,7 @@ namespace Example
         public Transform m_canvas;
         public ObjectLable m_lablePrefab;
         readonly HashSet<Item> m_bound = new HashSet<Item>();
+        readonly List<Bullet> m_bullets = new List<Bullet>();
 
         void Update()
         {
@@ -162,7 +163,9 @@ namespace Example
             {
                 if (item is AvatarItem)
                     m_scores.OnConnectPlayer(item);
-                if (item == net.Avatar)
+                if (item.Property.ContainsKey("dir"))
+                    Shot(item);
+                else if (item == net.Avatar)
                     m_player.AttachTo(item);
                 else if (item is ForeignItem)
                     Foreign(item, net.Avatar);
@@ -171,6 +174,24 @@ namespace Example
                 item.SetProperties(new Dictionary<string, object>(item.Property));
                 item.ChangeState(item.State);
             }
+        }
+
+        /// <summary>A bullet from the pool: a free one is used again, else a new one is made.</summary>
+        void Shot(Item item)
+        {
+            var bullet = m_bullets.FirstOrDefault(b => !b.GetComponent<Utils.ObjectInPool>().InUse);
+            if (bullet == null)
+            {
+                bullet = new GameObject("Bullet").AddComponent<Bullet>();
+                bullet.gameObject.AddComponent<Utils.ObjectInPool>();
+                var body = bullet.gameObject.AddComponent<SphereCollider>();
+                body.radius = 0.3f;
+                body.isTrigger = true;
+                bullet.gameObject.AddComponent<Rigidbody>();
+                m_bullets.Add(bullet);
+            }
+            bullet.gameObject.SetActive(true);
+            bullet.Attach(item);
         }
 
         void Foreign(Item item, Item avatar)

@@ -112,5 +112,19 @@ namespace Tests
             Play.Do("click Scores");
             Assert.Matches("myTeamList\\s+TeamRow\\s+name \"Tanker\"\\s+kills \"0\"\\s+death \"1\"", Play.Screen());
         }
+
+        [Fact]
+        public void ShieldStopsEnemyBulletsLightingAreaTintsAndRadarTurns()
+        {
+            Enter();
+            var radar = Object.FindObjectOfType<Utils.ConstRotation>().transform;
+            float yaw = radar.localEulerAngles.y;
+            Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.g == 0.5f && radar.localEulerAngles.y != yaw), RenderSettings.ambientGroundColor.ToString());
+            Die();
+            Play.Do("click Respawn");
+            var game = Core.Game.Instance.NetGame;
+            Assert.True(Play.Until(() => Resources.FindObjectsOfTypeAll<Bullet>().Any(b => !b.gameObject.activeSelf && b.Item != null && b.Item.Team == 2 && game.Items.Contains(b.Item))));
+            Assert.Equal(300, Server("my").Hp);
+        }
     }
 }

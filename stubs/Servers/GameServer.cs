@@ -3,7 +3,8 @@
 // looks change an item's position and heading; a shot hits the nearest enemy item near its line and
 // lowers its hp by the shooter's damage; at 0 hp a tank explodes (a kill, the killer's kills and
 // xp, the target's deaths) and comes back after the respawn delay or on a respawn request, with a
-// respawn shield that takes no hits for a few seconds. Vehicles' hp, damage, speed and reload come
+// respawn shield that takes no hits for a few seconds. Each shot is also a bullet item that flies
+// to what it hits or to the end of its range. Vehicles' hp, damage, speed and reload come
 // from the game's static data file. Every change is sent to the client as an event.
 using System;
 using System.Collections;
@@ -17,7 +18,7 @@ namespace Servers
     public class GameServer : PhotonServer
     {
         public const int ShieldInteractor = 1, Actual = 1, Exploded = 2;
-        const float Range = 50f;
+        const float Range = 50f, BulletSpeed = 50f;
 
         public class Vehicle { public int Id, Damage, Hp, Speed, AttackSpeed; }
 
@@ -25,13 +26,13 @@ namespace Servers
         {
             public int Id, Team, VehicleId, Hp, HpMax, Kills, Deaths, Xp, State = Actual, AltCount = 3, Shield;
             public string Kind, Name;
-            public float[] Pos, Spawn;
+            public float[] Pos, Spawn, Dir;
             public float Rot;
             public bool Moving;
-            public DateTime ReadyAt, RespawnAt, ShieldUntil;
+            public DateTime ReadyAt, RespawnAt, ShieldUntil, RemoveAt;
         }
 
-        public class Match { public Connection Connection; public List<Item> Items = new List<Item>(); public int NextInstance = 1; }
+        public class Match { public Connection Connection; public List<Item> Items = new List<Item>(); public int NextId = 1, NextInstance = 1; }
 
         readonly Dictionary<int, Vehicle> m_vehicles = new Dictionary<int, Vehicle>();
         readonly Queue<KeyValuePair<string, int>> m_expected = new Queue<KeyValuePair<string, int>>();
@@ -75,15 +76,16 @@ namespace Servers
             Add(m, "base", "Base2", 2, 0, new float[] { 0, 0, 50 }, 180);
         }
 
-        void Add(Match m, string kind, string name, int team, int vehicleId, float[] pos, float rot)
+        Item Add(Match m, string kind, string name, int team, int vehicleId, float[] pos, float rot, float[] dir = null)
         {
-            var i = new Item { Id = m.Items.Count + 1, Kind = kind, Name = name, Team = team, Pos = pos, Spawn = pos, Rot = rot };
+            var i = new Item { Id = m.NextId++, Kind = kind, Name = name, Team = team, Pos = pos, Spawn = pos, Rot = rot, Dir = dir };
             SetVehicle(i, vehicleId);
             m.Items.Add(i);
             var t = new Hashtable { { "id", i.Id }, { "kind", kind }, { "name", name }, { "ai", kind == "npc" }, { "pos", pos }, { "rot", rot }, { "props", Props(i) }, { "state", i.State } };
             if (kind == "my")
                 Weapons(i, t);
             Event(m.Connection, 6, t);
+            return i;
         }
 
         void SetVehicle(Item i, int vehicleId)
@@ -96,6 +98,11 @@ namespace Servers
         Hashtable Props(Item i)
         {
             var p = new Hashtable { { "team", i.Team }, { "hp", i.Hp }, { "hp.max", i.HpMax } };
+            if (i.Dir != null)
+            {
+                p["dir"] = i.Dir;
+                p["speed"] = BulletSpeed;
+            }
             Vehicle v;
             if (m_vehicles.TryGetValue(i.VehicleId, out v))
             {
@@ -180,7 +187,7 @@ namespace Servers
             if (len < 1e-6) return true;
             Item target = null;
             double best = Range;
-            foreach (var i in m.Items.Where(x => x.Team != shooter.Team && x.State == Actual))
+            foreach (var i in m.Items.Where(x => x.Team != shooter.Team && x.State == Actual && x.Dir == null))
             {
                 double dx = i.Pos[0] - from[0], dz = i.Pos[2] - from[2];
                 double along = (dx * dir[0] + dz * dir[2]) / len, across = Math.Abs(dx * dir[2] - dz * dir[0]) / len;
@@ -190,6 +197,9 @@ namespace Servers
                     target = i;
                 }
             }
+            // The bullet flies to the target it hits or to the end of its range; a respawn shield stops it unharmed.
+            var bullet = Add(m, "bullet", "Bullet", shooter.Team, 0, from, 0, new[] { (float)(dir[0] / len), 0f, (float)(dir[2] / len) });
+            bullet.RemoveAt = now.AddSeconds(best / BulletSpeed);
             if (target != null && target.Shield == 0)
                 Hit(m, shooter, target, alt ? 2 * v.Damage : v.Damage);
             return true;
@@ -232,7 +242,12 @@ namespace Servers
             foreach (var c in Connections.Where(x => x.State is Match))
             {
                 var m = (Match)c.State;
-                foreach (var i in m.Items.Where(x => x.Kind != "base"))
+                foreach (var i in m.Items.Where(x => x.Dir != null && now >= x.RemoveAt).ToList())
+                {
+                    m.Items.Remove(i);
+                    Send(m, 7, i, new Hashtable());
+                }
+                foreach (var i in m.Items.Where(x => x.Kind != "base" && x.Dir == null))
                 {
                     if (i.State == Exploded && now >= i.RespawnAt)
                         Respawn(m, i);
