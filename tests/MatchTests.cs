@@ -40,6 +40,7 @@ namespace Tests
             Enter();
             Play.Do("touch MoveStick 0 1", "wait 0.5", "touch MoveStick 0 0", "touch AttackStick 0 1 1", "wait 0.3", "touch AttackStick 0 0", "click AltFire");
             Assert.True(Player.transform.position.z > 3 && Server("my").Pos[2] > 3, Player.transform.position.ToString());
+            Assert.True(Camera.main.transform.position.z > -12, "camera follows");
             Assert.True(Server("npc").Hp < 350 - 40, Server("npc").Hp.ToString());
             Assert.Equal(2, Server("my").AltCount);
             Die();

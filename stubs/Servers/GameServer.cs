@@ -35,7 +35,7 @@ namespace Servers
         public class Match { public Connection Connection; public List<Item> Items = new List<Item>(); public int NextId = 1, NextInstance = 1; }
 
         readonly Dictionary<int, Vehicle> m_vehicles = new Dictionary<int, Vehicle>();
-        readonly Queue<KeyValuePair<string, int>> m_expected = new Queue<KeyValuePair<string, int>>();
+        KeyValuePair<string, int> m_expected = new KeyValuePair<string, int>("Player", 2);
         readonly System.Threading.Timer m_timer;
 
         /// <summary>Now, as the server sees it: the host may run the game's clock faster than real time.</summary>
@@ -59,15 +59,15 @@ namespace Servers
             m_timer = new System.Threading.Timer(_ => { lock (m_lock) Tick(); }, null, 100, 100);
         }
 
-        /// <summary>The reception server hands a player over: the next connection plays as them.</summary>
+        /// <summary>The reception server hands a player over: the next connections play as the last one handed over.</summary>
         public void Expect(string name, int vehicleId)
         {
-            lock (m_lock) m_expected.Enqueue(new KeyValuePair<string, int>(name, vehicleId));
+            lock (m_lock) m_expected = new KeyValuePair<string, int>(name, vehicleId);
         }
 
         protected override void OnConnect(Connection c, string application)
         {
-            var player = m_expected.Count > 0 ? m_expected.Dequeue() : new KeyValuePair<string, int>("Player", 2);
+            var player = m_expected;
             var m = Current = new Match { Connection = c };
             c.State = m;
             Add(m, "my", player.Key, 1, player.Value, new float[] { 0, 0.25f, 0 }, 0);
