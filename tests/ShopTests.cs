@@ -1,0 +1,98 @@
+using Example;
+using MMO.Client.Unity.Reseption;
+using UI;
+using Xunit;
+
+namespace Tests
+{
+    public class ShopTests
+    {
+        static Servers.ReceptionServer.Account Login(int money)
+        {
+            Play.Servers();
+            var tanker = Program.Reception.Find("tanker");
+            tanker.Money = money;
+            Play.Start();
+            Play.Do("click ShowLogin", "type login tanker", "type password secret", "click Login", "until MainHangar");
+            return tanker;
+        }
+
+        [Fact]
+        public void CurrencyShopBuysGoldsForMoneyRefusesShortMoneyAndLeavesStoreUnpaid()
+        {
+            var tanker = Login(300);
+            int golds = tanker.Golds;
+            Play.Do("click AddGolds", "click BuyGolds2500");
+            Assert.True(Play.Until(() => Rc.Instance.Golds == golds + 2500 && !Play.Shows("BuyCoinsDlg")), Play.Screen());
+            Assert.Equal(50, tanker.Money);
+            Play.Do("click AddGolds", "click BuyGolds7500");
+            Assert.True(Play.Shows("BuyMoney1200"), Play.Screen());
+            Play.Do("click BuyMoney1200");
+            Assert.Equal("cube.mediumbox", Utils.InAppBilling.Instance.Attempts[Utils.InAppBilling.Instance.Attempts.Count - 1]);
+            Play.Do("wait 1");
+            Assert.Equal(50, tanker.Money);
+            Assert.Equal(golds + 2500, tanker.Golds);
+            // Too little money for a slot: the dialog shows the balance and leads to the money tab.
+            UIManager.Instance().ShowDialogOfLackCubes(200);
+            Play.Do("wait 1");
+            Assert.Contains("nowCount \"50\"", Play.Screen());
+            Play.Do("click Ok");
+            Assert.True(Play.Shows("BuyMoney500") && !Play.Shows("nowCount"), Play.Screen());
+        }
+
+        [Fact]
+        public void DailyRewardIsClaimedOnceADay()
+        {
+            Play.Servers();
+            var tanker = Program.Reception.Find("tanker");
+            tanker.LastPickedGift = 0;
+            tanker.PickupTime = default(System.DateTime);
+            int golds = Login(300).Golds;
+            Play.Do("click DailyRewards", "click showTooltipButton");
+            Assert.Contains("position \"", Play.Screen());
+            Play.Do("click GetGift");
+            Assert.True(Play.Until(() => tanker.Golds == golds + 10 && Play.Shows("RewardTooltip") && !Play.Shows("GetGift")), Play.Screen());
+            Assert.Contains("count \"10\"", Play.Screen());
+            // Nothing to claim until tomorrow: the calendar counts down instead.
+            Play.Do("click DailyRewards");
+            Assert.True(Play.Shows("nextGiftTimer") && Play.Shows("Taken") && !Play.Shows("GetGift"), Play.Screen());
+            Assert.Equal(1, tanker.LastPickedGift);
+        }
+
+        [Fact]
+        public void RewardedAdBringsAGiftThatTheDialogOpens()
+        {
+            // No move offer, whose balance push would show the gift as already credited.
+            Play.Servers();
+            foreach (var other in new[] { "rookie", "leader" })
+                Program.Reception.Find(other).DeviceId = null;
+            var tanker = Login(300);
+            int golds = tanker.Golds;
+            Assert.True(Play.Until(() => Play.Shows("showAds")), Play.Screen());
+            var ads = Program.Find<ShowAdsBtn>("showAds");
+            Assert.True(Play.Until(() => ads.GetComponent<UnityEngine.UI.Image>().sprite == ads.m_animSprite), "the button blinks");
+            Play.Do("click showAds");
+            Assert.True(Play.Until(() => Play.Shows("giftBtn") && !Play.Shows("showAds")), Play.Screen());
+            Assert.Equal(golds + 10, tanker.Golds);
+            Play.Do("click giftBtn", "click openBtn", "wait 2");
+            Assert.Contains("goldsCount \"10\"", Play.Screen());
+            Assert.Equal(golds + 10, Rc.Instance.Golds);
+            Play.Do("click closeDlgBtn");
+            Assert.False(Play.Shows("rewardDlg") || Play.Shows("giftBtn"), Play.Screen());
+        }
+
+        [Fact]
+        public void ThimbleDrawGivesAVehicleUnderTheChosenThimble()
+        {
+            var tanker = Login(300);
+            int owned = tanker.Items.Count;
+            // A pick while the thimbles are mixed is ignored.
+            Play.Do("click tryBuyBtn", "click Draw", "click Thimble1", "wait 2", "click Thimble2", "wait 1.5");
+            Assert.True(Play.Shows("PlayDrawn"), Play.Screen());
+            Assert.Equal(owned + 1, tanker.Items.Count);
+            int drawn = Program.Find<SelectCharacterScreen>("SelectCharacterScreen").SelectedVehicle;
+            Assert.Equal(drawn, tanker.Items[owned][1]);
+            Assert.Equal("Pivot2", Program.Find<UnityEngine.Transform>("Tank" + drawn).parent.name);
+        }
+    }
+}
