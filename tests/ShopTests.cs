@@ -62,10 +62,9 @@ namespace Tests
         [Fact]
         public void RewardedAdBringsAGiftThatTheDialogOpens()
         {
-            // No move offer, whose balance push would show the gift as already credited.
-            Play.Servers();
-            foreach (var other in new[] { "rookie", "leader" })
-                Program.Reception.Find(other).DeviceId = null;
+            // A device no other account used: no move offer, whose balance push would show the gift as already credited.
+            var device = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            UnityEngine.SystemInfo.deviceUniqueIdentifier = "ads-test";
             var tanker = Login(300);
             int golds = tanker.Golds;
             Assert.True(Play.Until(() => Play.Shows("showAds")), Play.Screen());
@@ -79,6 +78,7 @@ namespace Tests
             Assert.Equal(golds + 10, Rc.Instance.Golds);
             Play.Do("click closeDlgBtn");
             Assert.False(Play.Shows("rewardDlg") || Play.Shows("giftBtn"), Play.Screen());
+            UnityEngine.SystemInfo.deviceUniqueIdentifier = tanker.DeviceId = device;
         }
 
         [Fact]

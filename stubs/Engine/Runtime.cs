@@ -115,7 +115,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier => Environment.MachineName + "-device";
+        public static string deviceUniqueIdentifier { get; set; } = Environment.MachineName + "-device";
         public static string deviceModel => "Linux host";
         public static int systemMemorySize => 1024;
         public static string operatingSystem => Environment.OSVersion.ToString();
