@@ -62,10 +62,9 @@ namespace Tests
         [Fact]
         public void RewardedAdBringsAGiftThatTheDialogOpens()
         {
-            // No move offer, whose balance push would show the gift as already credited.
-            Play.Servers();
-            foreach (var other in new[] { "rookie", "leader" })
-                Program.Reception.Find(other).DeviceId = null;
+            // A device no other account used: no move offer, whose balance push would show the gift as already credited.
+            var device = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            UnityEngine.SystemInfo.deviceUniqueIdentifier = "ads-test";
             var tanker = Login(300);
             int golds = tanker.Golds;
             Assert.True(Play.Until(() => Play.Shows("showAds")), Play.Screen());
@@ -82,6 +81,7 @@ namespace Tests
             Play.Do("click closeDlgBtn");
             // With neither button left, the messages box hides.
             Assert.False(Play.Shows("rewardDlg") || Play.Shows("Messages"), Play.Screen());
+            UnityEngine.SystemInfo.deviceUniqueIdentifier = tanker.DeviceId = device;
         }
 
         [Fact]

@@ -1,0 +1,131 @@
+using System.Linq;
+using Example;
+using LevelObjects;
+using Npc;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class MatchTests
+    {
+        static GameServer.Item Server(string kind) => Program.Game.Current.Items.First(i => i.Kind == kind);
+        static Player Player => Object.FindObjectOfType<Player>();
+
+        static void Enter(string login = "tanker", string password = "secret")
+        {
+            Play.Start();
+            Play.Do("click ShowLogin", "type login " + login, "type password " + password, "click Login", "until MainHangar", "click Battle", "until Level1");
+            Assert.True(Play.Until(() => Play.Shows("Tank" + Server("my").VehicleId) && Play.Shows("ObjectLable")), Play.Screen());
+        }
+
+        static void Die()
+        {
+            Assert.True(Play.Until(() => Play.Shows("RespTimeDlg")), Play.Screen());
+        }
+
+        [Fact]
+        public void LobbyRequestsAGameConnectsAndLoadsTheLevel()
+        {
+            Enter();
+            Assert.True(Core.Game.Instance.NetGame.IsConnected);
+            Assert.Equal("Tanker", Server("my").Name);
+            Assert.Equal(2, Server("my").VehicleId);
+        }
+
+        [Fact]
+        public void TankMovesFiresDiesAndRespawnsWithAShield()
+        {
+            Enter();
+            Play.Do("touch MoveStick 0 1", "wait 0.5", "touch MoveStick 0 0", "touch AttackStick 0 1 1", "wait 0.3", "touch AttackStick 0 0", "click AltFire");
+            Assert.True(Player.transform.position.z > 3 && Server("my").Pos[2] > 3, Player.transform.position.ToString());
+            Assert.True(Camera.main.transform.position.z > -12, "camera follows");
+            Assert.True(Server("npc").Hp < 350 - 40, Server("npc").Hp.ToString());
+            Assert.Equal(2, Server("my").AltCount);
+            Die();
+            Assert.False(Play.Shows("Tank2"));
+            Play.Do("click Respawn");
+            Assert.True(Play.Until(() => Play.Shows("Tank2") && Play.Shows("Interactor1")), Play.Screen());
+            Assert.Equal(300, Server("my").Hp);
+        }
+
+        [Fact]
+        public void RespawnDialogCountsDownSwitchesVehicleAndRespawns()
+        {
+            Enter("gunner", "gunner");
+            Die();
+            Assert.Matches("text \"[1-5]\"\\s+moneyText \"100\"", Play.Screen());
+            Play.Do("click ChangeVehicle", "click Respawn");
+            Assert.True(Play.Until(() => Play.Shows("Tank3") && !Play.Shows("RespTimeDlg")), Play.Screen());
+            Assert.Equal(3, Server("my").VehicleId);
+        }
+
+        [Fact]
+        public void ComputerTankGoesIdleLooksAndAttacks()
+        {
+            Enter();
+            Assert.True(Play.Until(() => Server("npc").Moving), "idle");
+            Assert.True(Play.Until(() => Server("my").Hp < 300 && !Server("npc").Moving), Play.Screen());
+        }
+
+        [Fact]
+        public void LeavingAStateClearsItsTargetButNotTheOneChosenSince()
+        {
+            var machine = new NpcStateMachine(null);
+            machine.RegisterState((byte)NpcStates.Looking, new Chooser(machine));
+            machine.RegisterState((byte)NpcStates.Attack, new NpcAttack(machine));
+            machine.ChangeState((byte)NpcStates.Attack);
+            machine.ChangeState((byte)NpcStates.Looking);
+            machine.m_target = new GameObject("Target").transform;
+            machine.ChangeState((byte)NpcStates.Attack);
+            Assert.NotNull(machine.m_target);
+        }
+
+        class Chooser : NpcState
+        {
+            public Chooser(NpcStateMachine m) : base(m) { }
+            public override void Update() { }
+        }
+
+        [Fact]
+        public void OwnBaseUnderFireSoundsTheAlarmAndTeamSignsFollowTheTeam()
+        {
+            Enter();
+            Assert.True(Play.Shows("Team1Sign") && !Play.Shows("Team2Sign"));
+            Die();
+            var rules = Object.FindObjectOfType<Rules.DestroyBase>();
+            Assert.True(Play.Until(() => rules.m_blueFlagHpView.fillAmount < 1 && rules.m_audioBaseAttaked.isPlaying), Play.Screen());
+            Assert.True(Server("base").Hp < 1000);
+        }
+
+        [Fact]
+        public void HudShowsHpPlatesWeaponsKillsScoresAndMinimap()
+        {
+            Enter();
+            Play.Do("click AltFire");
+            Assert.Contains("bulletsCount \"2\"", Play.Screen());
+            Assert.True(Object.FindObjectOfType<UI.ObjectLable>().m_hpProgress.fillAmount < 1);
+            Assert.True(Play.Shows("PlayerMarker") && Play.Shows("EnemyMarker") && Play.Shows("BaseMarker"));
+            Die();
+            Assert.Contains("progress [bar] 0\n", Play.Screen());
+            Assert.Matches("killer \"NPC.NAME.1\"\\s+target \"Tanker\"", Play.Screen());
+            Play.Do("click Scores");
+            Assert.Matches("myTeamList\\s+TeamRow\\s+name \"Tanker\"\\s+kills \"0\"\\s+death \"1\"", Play.Screen());
+        }
+
+        [Fact]
+        public void ShieldStopsEnemyBulletsLightingAreaTintsAndRadarTurns()
+        {
+            Enter();
+            var radar = Object.FindObjectOfType<Utils.ConstRotation>().transform;
+            float yaw = radar.localEulerAngles.y;
+            Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.g == 0.5f && radar.localEulerAngles.y != yaw), RenderSettings.ambientGroundColor.ToString());
+            Die();
+            Play.Do("click Respawn");
+            var game = Core.Game.Instance.NetGame;
+            Assert.True(Play.Until(() => Resources.FindObjectsOfTypeAll<Bullet>().Any(b => !b.gameObject.activeSelf && b.Item != null && b.Item.Team == 2 && game.Items.Contains(b.Item))));
+            Assert.Equal(300, Server("my").Hp);
+        }
+    }
+}
