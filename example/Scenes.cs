@@ -45,11 +45,13 @@ namespace Example
 
         static GameObject ModalWindowPrefab()
         {
-            var w = Wiring.Prefab<ModalWindow>("ModalWindow");
+            var w = new GameObject("ModalWindow").AsPrefab().AddComponent<ModalWindow>();
             w.gameObject.AddComponent<CanvasGroup>();
             w.gameObject.AddComponent<Button>();
+            w.m_header = Wiring.Label(Wiring.Child(w.transform, "Title").transform, "header", "");
             w.m_okayButton = Wiring.Button(w.transform, "Ok", null);
             w.m_noButton = Wiring.Button(w.transform, "No", null);
+            Wiring.Fill(w, 3);
             return w.gameObject;
         }
 

@@ -33,8 +33,8 @@ namespace Tests
             Assert.Equal(50, tanker.Money);
             Assert.Equal(golds + 2500, tanker.Golds);
             // Too little money for a slot: the dialog shows the balance and leads to the money tab.
-            UIManager.Instance().ShowDialogOfLackCubes(200);
-            Play.Do("wait 1");
+            Play.Do("click BuySlot");
+            Assert.Contains("header \"" + LocalizedText.GetText("MODAL.LACK_OF_MONEY") + "\"", Play.Screen());
             Assert.Contains("nowCount \"50\"", Play.Screen());
             Play.Do("click Ok");
             Assert.True(Play.Shows("BuyMoney500") && !Play.Shows("nowCount"), Play.Screen());
