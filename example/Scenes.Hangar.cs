@@ -19,7 +19,9 @@ namespace Example
         static void BuildHangar()
         {
             var canvas = Common();
-            var screen = Wiring.Add<SelectCharacterScreen>(canvas, "SelectCharacterScreen", 2);
+            // The screen sits on the scene's root, where its dialogs look for it.
+            var screen = canvas.gameObject.AddComponent<SelectCharacterScreen>();
+            Wiring.Fill(screen, 2);
             screen.m_optionsDlgPref = OptionsPrefab().transform;
             Wiring.Button(screen.m_header, "Battle", screen.OnPressStartBtn);
             Wiring.Button(screen.m_header, "Options", screen.OnShowOptionsDlg);

@@ -42,7 +42,7 @@ namespace Example
         /// <summary>The week's standings on the hangar, and the vehicle list's dialog with the top five.</summary>
         static void BuildWeekEvent(SelectCharacterScreen screen, HangarController hangar)
         {
-            var list = screen.transform.parent.GetComponentsInChildren<VehicleList>().FirstOrDefault();
+            var list = screen.GetComponentsInChildren<VehicleList>().FirstOrDefault();
             if (list == null)
             {
                 list = Wiring.Child(hangar.transform, "VehicleList").AddComponent<VehicleList>();

@@ -44,7 +44,7 @@ namespace Example
             }
             Wiring.Button(group.transform, "ExitGroup", group.OnPressExitGroup);
 
-            var list = screen.transform.parent.GetComponentsInChildren<VehicleList>().FirstOrDefault();
+            var list = screen.GetComponentsInChildren<VehicleList>().FirstOrDefault();
             if (list == null)
             {
                 list = Wiring.Child(hangar.transform, "VehicleList").AddComponent<VehicleList>();

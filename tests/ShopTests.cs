@@ -93,7 +93,7 @@ namespace Tests
             Play.Do("click tryBuyBtn", "click Draw", "click Thimble1", "wait 2", "click Thimble2", "wait 1.5");
             Assert.True(Play.Shows("PlayDrawn"), Play.Screen());
             Assert.Equal(owned + 1, tanker.Items.Count);
-            int drawn = Program.Find<SelectCharacterScreen>("SelectCharacterScreen").SelectedVehicle;
+            int drawn = Program.Find<SelectCharacterScreen>("Canvas").SelectedVehicle;
             Assert.Equal(drawn, tanker.Items[owned][1]);
             Assert.Equal("Pivot2", Program.Find<UnityEngine.Transform>("Tank" + drawn).parent.name);
         }

@@ -225,7 +225,7 @@ namespace UI.DailyRewards
             var giftView = m_giftsContainer.GetChild(m_rc.LastPickedGift - 1).GetComponent<DailyGiftView>();
             giftView.Taken = true;
 
-            var selectScreen = FindObjectOfType<SelectCharacterScreen>();
+            var selectScreen = transform.root.GetComponent<SelectCharacterScreen>();
             selectScreen.OnPressCloseDailyRewardsBtn();
 
             if (m_rewardTooltip == null)
