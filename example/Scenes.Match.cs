@@ -1,13 +1,10 @@
 // The match scenes: "Lobby", the wait for a game, and the level the reception server names
 // ("Level1"): the rules with the two bases and their hp bars, the player's tank, the joysticks,
 // the HUD (hp bar, weapon slots, kill feed, scoreboard, minimap, respawn dialog), team signs,
-// a lighting area and a turning radar. The level's views (and the bullets, from a pool) are bound to the match's items as the
-// game server reports them (MatchItems).
-using System.Collections.Generic;
+// a lighting area and a turning radar. The level's Factory binds views (and bullets, from a pool)
+// to the match's items as the game server reports them.
 using System.Linq;
-using Core;
 using LevelObjects;
-using MMO.Client.Unity;
 using MMO.Client.Unity.Items;
 using MMO.Client.Unity.World.Objects;
 using Rules;
@@ -105,7 +102,7 @@ namespace Example
             radar.yangle = 90;
             Wiring.Child(null, "RadarCamera").AddComponent<Camera>().gameObject.AddComponent<RadarCamera>();
 
-            var items = Wiring.Child(null, "MatchItems").AddComponent<MatchItems>();
+            var items = Wiring.Child(null, "Factory").AddComponent<Factory>();
             items.m_player = player;
             items.m_scores = scores;
             items.m_canvas = canvas;
@@ -137,83 +134,6 @@ namespace Example
             e.m_eType = type;
             e.m_color = Color.white;
             e.m_updatePos = moves;
-        }
-    }
-
-    /// <summary>Binds the level's views to the match's items: the player's tank, a view with a name
-    /// plate and a scoreboard row for each other tank, and the bases. An item the server reported
-    /// before the level was loaded gets its properties and state once more, now that its view listens.</summary>
-    public class MatchItems : MonoBehaviour
-    {
-        public Player m_player;
-        public TeamListDlg m_scores;
-        public Transform m_canvas;
-        public ObjectLable m_lablePrefab;
-        readonly HashSet<Item> m_bound = new HashSet<Item>();
-        readonly List<Bullet> m_bullets = new List<Bullet>();
-
-        void Update()
-        {
-            var net = Game.Instance.NetGame;
-            if (net == null || Game.Instance.Rules == null)
-                return;
-            // The local player comes last, so that its team places the other rows and plates.
-            var fresh = net.Items.Where(i => m_bound.Add(i)).OrderBy(i => i == net.Avatar).ToList();
-            foreach (var item in fresh)
-            {
-                if (item is AvatarItem)
-                    m_scores.OnConnectPlayer(item);
-                if (item.Property.ContainsKey("dir"))
-                    Shot(item);
-                else if (item == net.Avatar)
-                    m_player.AttachTo(item);
-                else if (item is ForeignItem)
-                    Foreign(item, net.Avatar);
-                else
-                    (item.Team == 1 ? ((DestroyBase)Game.Instance.Rules).m_redFlag : ((DestroyBase)Game.Instance.Rules).m_blueFlag).AttachTo(item);
-                item.SetProperties(new Dictionary<string, object>(item.Property));
-                item.ChangeState(item.State);
-            }
-        }
-
-        /// <summary>A bullet from the pool: a free one is used again, else a new one is made.</summary>
-        void Shot(Item item)
-        {
-            var bullet = m_bullets.FirstOrDefault(b => !b.GetComponent<Utils.ObjectInPool>().InUse);
-            if (bullet == null)
-            {
-                bullet = new GameObject("Bullet").AddComponent<Bullet>();
-                bullet.gameObject.AddComponent<Utils.ObjectInPool>();
-                var body = bullet.gameObject.AddComponent<SphereCollider>();
-                body.radius = 0.3f;
-                body.isTrigger = true;
-                bullet.gameObject.AddComponent<Rigidbody>();
-                m_bullets.Add(bullet);
-            }
-            bullet.gameObject.SetActive(true);
-            bullet.Attach(item);
-        }
-
-        void Foreign(Item item, Item avatar)
-        {
-            var go = new GameObject("Foreign" + item.Id);
-            go.SetActive(false);
-            var marker = go.AddComponent<SimpleElement>();
-            marker.m_eType = avatar != null && avatar.Team == item.Team ? ETileType.Friend : ETileType.Enemy;
-            marker.m_updatePos = true;
-            var view = go.AddComponent<ForeignPlayer>();
-            go.SetActive(true);
-            view.AttachTo(item);
-            var lable = Instantiate(m_lablePrefab);
-            lable.transform.SetParent(m_canvas, false);
-            lable.Anchore = view.transform;
-            lable.m_name.text = Game.Instance.LocalizeString(item.Name, item.IsAi);
-            lable.IsEnemy = avatar == null || avatar.Team != item.Team;
-            item.PropertyChanged += (i, name, value) =>
-            {
-                if (name == "hp" && lable != null)
-                    lable.SetHpProgress((float)(int)value / (int)i.Property["hp.max"]);
-            };
         }
     }
 }
