@@ -4,6 +4,7 @@ using LevelObjects;
 using Npc;
 using Servers;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -103,7 +104,15 @@ namespace Tests
         public void HudShowsHpPlatesWeaponsKillsScoresAndMinimap()
         {
             Enter();
-            Play.Do("click AltFire");
+            var main = Program.Find<UI.LocalPlayerWeaponSlot>("MainWeapon").m_cooldown;
+            Program.Find<Utils.Joystick.Joystick>("AttackStick").Touch(new Vector4(0, 1, 1, 0));
+            Assert.True(Play.Until(() => main.fillAmount > 0), "main weapon reloads");
+            Play.Do("touch AttackStick 0 0 0");
+            Assert.True(Play.Until(() => main.fillAmount == 0), Play.Screen());
+            var alt = Program.Find<UI.LocalPlayerWeaponSlot>("AltWeapon").m_cooldown;
+            Program.Find<Button>("AltFire").Press();
+            Assert.True(Play.Until(() => alt.fillAmount > 0), "alt weapon reloads");
+            Assert.True(Play.Until(() => alt.fillAmount == 0), Play.Screen());
             Assert.Contains("bulletsCount \"2\"", Play.Screen());
             Assert.True(Object.FindObjectOfType<UI.ObjectLable>().m_hpProgress.fillAmount < 1);
             Assert.True(Play.Shows("PlayerMarker") && Play.Shows("EnemyMarker") && Play.Shows("BaseMarker"));

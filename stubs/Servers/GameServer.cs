@@ -28,8 +28,10 @@ namespace Servers
             public string Kind, Name;
             public float[] Pos, Spawn, Dir;
             public float Rot;
-            public bool Moving;
-            public DateTime ReadyAt, RespawnAt, ShieldUntil, RemoveAt;
+            public bool Moving, Reloading;
+            public DateTime RespawnAt, ShieldUntil, RemoveAt;
+            /// <summary>When the main weapon [0] and the alternate one [1] can fire again.</summary>
+            public DateTime[] ReadyAt = new DateTime[2];
         }
 
         public class Match { public Connection Connection; public List<Item> Items = new List<Item>(); public int NextId = 1, NextInstance = 1; }
@@ -116,10 +118,19 @@ namespace Servers
             return p;
         }
 
-        static void Weapons(Item i, Hashtable t)
+        void Weapons(Item i, Hashtable t)
         {
-            t["weapon"] = new Hashtable { { "id", 1 }, { "max", 0 }, { "count", 0 }, { "cooldown", 1f } };
-            t["alt"] = new Hashtable { { "id", 2 }, { "max", 3 }, { "count", i.AltCount }, { "cooldown", 1f } };
+            t["weapon"] = new Hashtable { { "id", 1 }, { "max", 0 }, { "count", 0 }, { "cooldown", Cooldown(i, 0) } };
+            t["alt"] = new Hashtable { { "id", 2 }, { "max", 3 }, { "count", i.AltCount }, { "cooldown", Cooldown(i, 1) } };
+        }
+
+        /// <summary>How far a weapon has reloaded since its last shot: 0 right after it, 1 once it can fire again.</summary>
+        float Cooldown(Item i, int weapon)
+        {
+            Vehicle v;
+            if (!m_vehicles.TryGetValue(i.VehicleId, out v)) return 1f;
+            double left = (i.ReadyAt[weapon] - Clock()).TotalSeconds;
+            return (float)Math.Max(0, Math.Min(1, 1 - left * v.AttackSpeed / 3.0));
         }
 
         void Send(Match m, int code, Item i, Hashtable t)
@@ -175,12 +186,15 @@ namespace Servers
         {
             Vehicle v;
             var now = Clock();
-            if (shooter.State != Actual || !m_vehicles.TryGetValue(shooter.VehicleId, out v) || now < shooter.ReadyAt || (alt && shooter.AltCount <= 0))
+            int weapon = alt ? 1 : 0;
+            if (shooter.State != Actual || !m_vehicles.TryGetValue(shooter.VehicleId, out v) || now < shooter.ReadyAt[weapon] || (alt && shooter.AltCount <= 0))
                 return false;
-            shooter.ReadyAt = now.AddSeconds(3.0 / v.AttackSpeed);
+            shooter.ReadyAt[weapon] = now.AddSeconds(3.0 / v.AttackSpeed);
             if (alt)
-            {
                 shooter.AltCount--;
+            if (shooter.Kind == "my")
+            {
+                shooter.Reloading = true;
                 SendProps(m, shooter);
             }
             double len = Math.Sqrt(dir[0] * dir[0] + dir[2] * dir[2]);
@@ -235,7 +249,7 @@ namespace Servers
             Send(m, 11, i, new Hashtable { { "added", true }, { "interactor", ShieldInteractor }, { "instance", i.Shield } });
         }
 
-        /// <summary>Ten times a second: tanks whose delay has passed respawn, and respawn shields run out.</summary>
+        /// <summary>Ten times a second: tanks whose delay has passed respawn, respawn shields run out and reloads go on.</summary>
         void Tick()
         {
             var now = Clock();
@@ -251,6 +265,11 @@ namespace Servers
                 {
                     if (i.State == Exploded && now >= i.RespawnAt)
                         Respawn(m, i);
+                    if (i.Reloading)
+                    {
+                        i.Reloading = i.ReadyAt.Any(r => now < r);
+                        SendProps(m, i);
+                    }
                     if (i.Shield != 0 && now >= i.ShieldUntil)
                     {
                         Send(m, 11, i, new Hashtable { { "added", false }, { "instance", i.Shield } });
