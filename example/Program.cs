@@ -21,6 +21,9 @@ namespace Example
         public static void StartServers()
         {
             Reception = new ReceptionServer(Path.Combine(AppContext.BaseDirectory, "Data", "static.json"));
+            // The reception server keeps the game's clock too, from the real date and time at the start.
+            var start = DateTime.UtcNow;
+            Reception.Clock = () => start.AddSeconds(Time.time);
             // Tanker last played on this machine, so another account logging in here is offered to move to it.
             Reception.AddAccount("tanker", "secret", "Tanker", 500, 300).DeviceId = SystemInfo.deviceUniqueIdentifier;
             Reception.AddAccount("rookie", "rookie", "Rookie");

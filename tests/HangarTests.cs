@@ -1,4 +1,3 @@
-using System;
 using Example;
 using Servers;
 using UI;
@@ -98,18 +97,16 @@ namespace Tests
             Assert.True(Play.Until(() => Play.Shows("UpgradeNotification") && Play.Screen().Contains("startPrice \"20\"")), Play.Screen());
             Assert.Equal(new[] { 289, 1 }, new[] { a.Money, a.Items[0][2] });
 
-            // Run out of time, the upgrade finishes by itself.
-            Play.Do("click closeButton", "click Gun", "click StartUpgrade");
-            var clock = Program.Reception.Clock;
+            // Run out of time with the arsenal closed, the upgrade finishes by itself.
+            Play.Do("click closeButton", "click Gun", "click StartUpgrade", "click Back");
             float frame = Host.FrameTime;
-            Program.Reception.Clock = () => DateTime.UtcNow.AddSeconds(61);
             Host.FrameTime = 0.5f;
             try
             {
                 Play.Do("wait 62");
                 Assert.True(Play.Until(() => a.Upgrade == null && a.Items[0][3] == 1 && Play.Shows("UpgradeNotification")), Play.Screen());
             }
-            finally { Program.Reception.Clock = clock; Host.FrameTime = frame; }
+            finally { Host.FrameTime = frame; }
         }
     }
 }

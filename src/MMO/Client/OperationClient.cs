@@ -36,7 +36,7 @@ namespace MMO.Client.Unity
             return true;
         }
 
-        public void Update()
+        public virtual void Update()
         {
             if (m_peer != null)
                 m_peer.Service();

@@ -130,6 +130,12 @@ namespace UI.Arsenal
             }
         }
 
+        void OnDisable()
+        {
+            // A closed view counts down no more: the client finishes the running upgrade itself.
+            Reseption.RcClient.Instance.Rc.UpgradeManager.ForceFinishUpgrade = true;
+        }
+
         public void Select(EUpgradeType eType, int iSelVehicleId)
         {
             m_bWaitUpgrade = false;

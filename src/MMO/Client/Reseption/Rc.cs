@@ -129,6 +129,21 @@ namespace MMO.Client.Unity.Reseption
             Send(new Cl2Rc_BanChat.Handler(), null, channelId, userName, message, hours, accountId);
         }
 
+        /// <summary>Services the connection; while UpgradeManager.ForceFinishUpgrade is set, asks once to finish an upgrade whose time has run out.</summary>
+        public override void Update()
+        {
+            base.Update();
+            var au = ActiveUpgrade;
+            if (au == null || !UpgradeManager.ForceFinishUpgrade)
+                return;
+            var step = UpgradeManager.GetUpgrade(StaticDb.Instance.vehicle[au.VehicleId].upgrade_table.Value, au.Level - 1);
+            if ((int)(UnityEngine.Time.time - au.ResponceTime) + au.TimeDiff > step.required_time.Value)
+            {
+                UpgradeManager.ForceFinishUpgrade = false;
+                Cl2Rc_TryEndUpgrade.SendRequest(this, au.UpgradeType, au.ItemId, false, null);
+            }
+        }
+
         public override void OnStatusChanged(StatusCode statusCode)
         {
             base.OnStatusChanged(statusCode);
