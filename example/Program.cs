@@ -27,10 +27,12 @@ namespace Example
             // Tanker last played on this machine, so another account logging in here is offered to move to it.
             Reception.AddAccount("tanker", "secret", "Tanker", 500, 300).DeviceId = SystemInfo.deviceUniqueIdentifier;
             Reception.AddAccount("rookie", "rookie", "Rookie");
-            // Leader is the master of a group in which Wingman (who has no password) is ready.
+            // Leader is the master of a group in which Wingman (who has no password) is ready; Wingman
+            // is online from another device.
             Reception.AddAccount("leader", "leader", "Leader");
             Reception.AddAccount("wingman", null, "Wingman");
             Reception.CreateGroup("leader", "wingman");
+            new OtherDevice(Reception, "wingman");
             // This week's experience so far, for the weekly event's standings.
             Reception.Find("tanker").WeekXp = 1200;
             Reception.Find("rookie").WeekXp = 700;

@@ -1,9 +1,7 @@
 // The hangar's group, social and account dialogs: the group slots with the vehicle list's ready
-// and start buttons, the social dialog (friend search, user info, friend list and removal,
+// and start buttons, the social dialog (friend search, user info, the friend row and removal dialog,
 // channels, chat ban), the unread marker, the share button and the account migration offer.
 using System.Linq;
-using MMO.Client.Unity.Operations;
-using MMO.Client.Unity.Reseption;
 using UI;
 using UI.Group;
 using UI.Social;
@@ -62,31 +60,12 @@ namespace Example
             if (b.onClick.ListenerCount == 0) b.onClick.AddListener(onClick);
         }
 
-        /// <summary>The friend list tab: a row per friend of the account, each with a remove button that asks first.</summary>
-        static void ShowFriends(SocialDlg social)
-        {
-            social.OnPressFriendList();
-            foreach (Transform row in social.m_friendList)
-                Object.DestroyImmediate(row.gameObject);
-            var remove = social.GetComponentsInChildren<RemoveFriendDlg>()[0];
-            foreach (var friend in Rc.Instance.Friends)
-            {
-                var row = Wiring.Child(social.m_friendList, "Friend").transform;
-                Wiring.Label(row, "FriendName", friend.name);
-                Wiring.Button(row, "RemoveFriend", () =>
-                {
-                    remove.Setup(friend, () => Cl2Rc_RemoveFriend.SendRequest(Rc.Instance, friend.accountId, (h, r) => ShowFriends(social)));
-                    remove.gameObject.SetActive(true);
-                });
-            }
-        }
-
         static void BuildSocialDlg(SelectCharacterScreen screen)
         {
             var social = screen.m_social;
             Wiring.Fill(social.m_userInfoDlg, 2);
             Wiring.Button(social.transform, "BackSocial", screen.OnPressBackSocialBtn);
-            Wiring.Button(social.transform, "Friends", () => ShowFriends(social));
+            Wiring.Button(social.transform, "Friends", social.OnPressFriendList);
             Wiring.Button(social.transform, "Channels", social.OnPressChannelList);
             social.m_findFrienInput.name = "FindFriend";
             social.m_findFrienInput.onEndEdit.AddListener(social.OnEndEditFindFriendName);
@@ -97,6 +76,9 @@ namespace Example
             item.gameObject.AddComponent<Button>();
             item.m_name.transform.SetParent(Wiring.Child(item.transform, "Row").transform, false);
             social.m_findFriendItemPref = item;
+            Object.DestroyImmediate(social.m_friendItemPref.gameObject);
+            social.m_friendItemPref = Wiring.Prefab<FriendItem>("Friend");
+            social.m_friendItemPref.m_removeButton.name = "RemoveFriend";
 
             var info = social.m_userInfoDlg;
             foreach (var t in new Component[] { info.m_name, info.m_online, info.m_level })
@@ -121,7 +103,9 @@ namespace Example
                 channel.m_noactive.gameObject.SetActive(false);
             }
 
-            var remove = Wiring.Add<RemoveFriendDlg>(social.transform, "RemoveFriendDlg", 1);
+            var remove = social.m_removeFriendDlg;
+            remove.name = "RemoveFriendDlg";
+            Wiring.Fill(remove, 1);
             Wiring.Button(remove.transform, "RemoveOk", remove.OnPressOk);
             Wiring.Button(remove.transform, "RemoveCancel", remove.OnPressCancel);
 

@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Example;
-using ExitGames.Client.Photon;
 using MMO.Client.Unity.Reseption;
 using Reseption;
-using Servers;
 using UI;
 using UnityEngine;
 using Xunit;
@@ -80,28 +77,29 @@ namespace Tests
         {
             Play.Servers();
             var tanker = Program.Reception.Find("tanker");
-            var rookie = Program.Reception.Find("rookie");
+            var wingman = Program.Reception.Find("wingman");
             tanker.Unread.Add("Rookie: hi");
-            var friend = new OtherClient("rookie", "rookie");
             try
             {
                 Login("tanker", "secret");
                 Assert.True(Play.Until(() => Play.Shows("Unread")));
                 Play.Do("click Social", "type FindFriend ro");
                 Assert.True(Play.Shows("NameErrorText"));
-                Play.Do("type FindFriend rook");
+                Play.Do("type FindFriend wing");
                 Assert.True(Play.Until(() => Play.Shows("FindFriendItem")));
                 Play.Do("click FindFriendItem");
                 Assert.True(Play.Until(() => Play.Screen().Contains("online \"True\"")), Play.Screen());
                 Play.Do("click AddFriend", "click BanUser", "click BanHammer", "click Ban24h", "click Channels");
                 Assert.Contains("channelName \"General\"", Play.Screen());
-                Assert.True(Play.Until(() => tanker.Friends.Contains(rookie.Id) && rookie.ChatBannedUntil > DateTime.UtcNow.AddHours(23)));
-                Play.Do("click Friends", "click RemoveFriend");
-                Assert.Matches("WarningText \".*Rookie", Play.Screen());
+                Assert.True(Play.Until(() => tanker.Friends.Contains(wingman.Id) && wingman.ChatBannedUntil > Program.Reception.Clock().AddHours(23)));
+                Play.Do("click Friends");
+                Assert.Matches("friendList\\s+Friend\\s+name \"Wingman\"", Play.Screen());
+                Play.Do("click RemoveFriend");
+                Assert.Matches("WarningText \".*Wingman", Play.Screen());
                 Play.Do("click RemoveOk");
-                Assert.True(Play.Until(() => !tanker.Friends.Contains(rookie.Id) && !Play.Shows("FriendName")), Play.Screen());
+                Assert.True(Play.Until(() => !tanker.Friends.Contains(wingman.Id) && !Play.Shows("Friend")), Play.Screen());
             }
-            finally { friend.Peer.Disconnect(); tanker.Unread.Clear(); }
+            finally { tanker.Unread.Clear(); }
         }
 
         [Fact]
@@ -112,31 +110,6 @@ namespace Tests
             Play.Do("click Share");
             Assert.True(Play.Until(() => UM_ShareUtility.Shared.Count > before));
             Assert.StartsWith("#WarBoxes", UM_ShareUtility.Shared.Last());
-        }
-
-        /// <summary>A second player logged in from another device, so that one is online.</summary>
-        sealed class OtherClient : IPhotonPeerListener
-        {
-            public readonly PhotonPeer Peer;
-            readonly string m_login, m_password;
-
-            public OtherClient(string login, string password)
-            {
-                m_login = login; m_password = password;
-                Peer = new PhotonPeer(this, ConnectionProtocol.Tcp);
-                Peer.Connect(Program.Reception.Address, "Reseption");
-                Play.Until(() => { Peer.Service(); return Program.Reception.Find(login).Connection != null; });
-            }
-
-            public void OnStatusChanged(StatusCode s)
-            {
-                if (s == StatusCode.Connect)
-                    Peer.OpCustom(1, new Dictionary<byte, object> { { 1, m_login }, { 2, ReceptionServer.Hash(m_password) }, { 3, "phone" }, { 5, 1 }, { 6, ReceptionServer.ProtocolId } }, true);
-            }
-
-            public void DebugReturn(DebugLevel level, string message) { }
-            public void OnOperationResponse(OperationResponse response) { }
-            public void OnEvent(EventData data) { }
         }
     }
 }

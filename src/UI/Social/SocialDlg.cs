@@ -21,6 +21,8 @@ namespace UI.Social
         public Transform m_findFriendNameError;
         public InputField m_findFrienInput;
         public UserInfoDlg m_userInfoDlg;
+        public FriendItem m_friendItemPref;
+        public RemoveFriendDlg m_removeFriendDlg;
 
         public void OnEndEditFindFriendName(string str)
         {
@@ -100,6 +102,30 @@ namespace UI.Social
             m_findList.gameObject.SetActive(false);
             m_channelList.gameObject.SetActive(false);
             m_friendList.gameObject.SetActive(true);
+            ShowFriends();
+        }
+
+        private void ShowFriends()
+        {
+            for (int i = 0; i < m_friendList.childCount; ++i)
+            {
+                EntryPoint.AppEntry.DestroyGameObject(m_friendList.GetChild(i).gameObject);
+            }
+
+            foreach (FriendInfo friend in RcClient.Instance.Rc.Friends)
+            {
+                FriendInfo info = friend;
+                FriendItem item = Instantiate<FriendItem>(m_friendItemPref);
+                item.transform.SetParent(m_friendList, false);
+                item.m_name.text = info.name;
+                // The removal asks first; the list is shown again once the server has answered.
+                item.m_removeButton.onClick.AddListener(() =>
+                    {
+                        m_removeFriendDlg.Setup(info, () =>
+                            Cl2Rc_RemoveFriend.SendRequest(RcClient.Instance.Rc, info.accountId, (handler, eRet) => ShowFriends()));
+                        m_removeFriendDlg.gameObject.SetActive(true);
+                    });
+            }
         }
 
         public void OnPressChannelList()
