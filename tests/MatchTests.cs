@@ -128,8 +128,8 @@ namespace Tests
         {
             Enter();
             var radar = Object.FindObjectOfType<Utils.ConstRotation>().transform;
-            float yaw = radar.localEulerAngles.y;
-            Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.g == 0.5f && radar.localEulerAngles.y != yaw), RenderSettings.ambientGroundColor.ToString());
+            float yaw = radar.localRotation.eulerAngles.y;
+            Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.g == 0.5f && radar.localRotation.eulerAngles.y != yaw), RenderSettings.ambientGroundColor.ToString());
             Die();
             Play.Do("click Respawn");
             var game = Core.Game.Instance.NetGame;

@@ -20,7 +20,7 @@ namespace Core
 
         public Rules.GameRules Rules { get; set; }
         public NetGame NetGame { get; private set; }
-        /// <summary>Golds granted by a rewarded ad and not yet opened in the gift dialog.</summary>
+        /// <summary>The gold total the server sent after a rewarded ad, until the gift dialog opens it.</summary>
         public int Gift { get; set; }
 
         public Action<bool> OnConnectingResult;

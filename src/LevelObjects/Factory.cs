@@ -81,7 +81,6 @@ namespace LevelObjects
         {
             var go = Child("Interactor" + interactorId, parent).gameObject;
             InteractorView view = interactorId == ShieldInteractorId ? go.AddComponent<ShieldInteractorView>() : go.AddComponent<InteractorView>();
-            view.InteractorId = interactorId;
             view.InstanceId = instanceId;
             var trigger = go.AddComponent<SphereCollider>();
             trigger.isTrigger = true;

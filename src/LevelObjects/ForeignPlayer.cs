@@ -13,7 +13,7 @@ namespace LevelObjects
         NpcStateMachine m_ai;
 
         public TankView TankView { get; private set; }
-        public NpcStates CurrentState { get; private set; }
+        public NpcStates CurrentState { get { return m_ai == null ? NpcStates.None : (NpcStates)m_ai.CurrentStateId; } }
 
         protected override void OnAttachItem()
         {
@@ -61,7 +61,6 @@ namespace LevelObjects
 
         public void ChangeState(NpcStates state)
         {
-            CurrentState = state;
             m_ai.ChangeState((byte)state);
         }
 

@@ -8,7 +8,6 @@ namespace LevelObjects
 {
     public class InteractorView : MonoBehaviour
     {
-        public int InteractorId { get; set; }
         public int InstanceId { get; set; }
     }
 

@@ -28,6 +28,8 @@ namespace Npc
         private NpcState m_previousState;
 
         public ForeignPlayer Owner { get { return m_owner; } }
+        /// <summary>The id that the last ChangeState asked for.</summary>
+        public byte CurrentStateId { get; private set; }
 
         public NpcStateMachine(ForeignPlayer owner)
         {
@@ -50,6 +52,7 @@ namespace Npc
             if (m_currentState != null)
                 m_currentState.Exit();
             m_previousState = m_currentState;
+            CurrentStateId = stateId;
 
             m_currentState = null;
             if (m_states.ContainsKey(stateId))

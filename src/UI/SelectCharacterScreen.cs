@@ -11,7 +11,6 @@ using MMO.Common.Operations;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using Core;
 using Group = MMO.Client.Unity.Reseption.Group;
 
 #endregion

@@ -26,11 +26,8 @@ namespace UnityEngine
         public static float FrameTime = 0.02f;
         public static string ActiveScene { get; private set; } = "";
         public static bool QuitRequested { get; internal set; }
-        /// <summary>Runs once per frame before the scripts, e.g. to pump a network client.</summary>
-        public static event Action BeforeFrame;
 
         public static void RegisterScene(string name, Action build) => s_scenes[name] = build;
-        public static IEnumerable<string> SceneNames => s_scenes.Keys;
 
         /// <summary>Destroys every object and clears time, scenes stay registered.</summary>
         public static void Reset()
@@ -38,7 +35,6 @@ namespace UnityEngine
             foreach (var g in Roots.ToArray()) DestroyNow(g);
             Objects.Clear(); Roots.Clear(); s_pendingAwake.Clear(); s_toStart.Clear(); s_destroy.Clear();
             s_defer = 0; s_pendingScene = null; ActiveScene = ""; QuitRequested = false;
-            BeforeFrame = null;
             Time.Reset();
         }
 
@@ -73,7 +69,6 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             Input.NextFrame();
             ProcessSceneLoad();
-            BeforeFrame?.Invoke();
             RunStarts();
             Time.deltaTime = Time.fixedDeltaTime = FrameTime;
             foreach (var b in AllBehaviours()) Call(b, "FixedUpdate");
@@ -86,11 +81,6 @@ namespace UnityEngine
             foreach (var d in s_destroy.Where(d => d.time <= Time.time).ToList()) { s_destroy.Remove(d); DestroyNow(d.obj); }
         }
 
-        public static void Run(float seconds)
-        {
-            float end = Time.time + seconds - 1e-4f;
-            while (Time.time < end) Frame();
-        }
 
         /// <summary>Runs frames until the condition holds; false when the game time limit passes first.</summary>
         public static bool RunUntil(Func<bool> condition, float seconds = 10f)
@@ -228,12 +218,9 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException);
-                if (ThrowScriptErrors) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 return null;
             }
         }
-        /// <summary>The engine logs a script's exception and goes on; tests may ask for it to be thrown.</summary>
-        public static bool ThrowScriptErrors;
 
         static void RunInvokes()
         {
@@ -264,7 +251,7 @@ namespace UnityEngine
             if (c.m_done) return;
             bool more;
             try { more = c.m_routine.MoveNext(); }
-            catch (Exception e) { Debug.LogException(e); if (ThrowScriptErrors) throw; more = false; }
+            catch (Exception e) { Debug.LogException(e); more = false; }
             if (!more) { c.m_done = true; c.m_owner.m_coroutines.Remove(c); return; }
             var w = c.m_routine.Current;
             if (w is IEnumerator nested) w = c.m_owner.StartCoroutine(nested);

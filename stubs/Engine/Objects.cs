@@ -15,7 +15,6 @@ namespace UnityEngine
         internal bool m_destroyed;
         string m_name;
         public string name { get => m_name ?? GetType().Name; set => m_name = value; }
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
         public static bool operator ==(Object a, Object b)
@@ -45,7 +44,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
-        public static Object Instantiate(Object original) => Clone(original, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             var o = Clone(original, null);
@@ -82,12 +80,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("GameObject") { }
         public GameObject(string name) : this(name, (Transform)null) { }
-        public GameObject(string name, params Type[] components) : this(name, (Transform)null)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         /// <summary>Creates the object under a parent; an object under a prefab is part of that prefab.</summary>
         public GameObject(string name, Transform parent)
         {
@@ -108,7 +101,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isPrefab => m_asset;
 
         public void SetActive(bool value)
         {
@@ -153,9 +145,6 @@ namespace UnityEngine
             transform.SelfAndDescendants().Where(t => t.gameObject.activeInHierarchy).Select(t => t.gameObject.GetComponent<T>()).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>() => transform.SelfAndDescendants().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
-        public static GameObject Find(string name) =>
-            Host.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
         public static GameObject[] FindGameObjectsWithTag(string t) =>
             Host.Objects.Where(g => g.tag == t && g.activeInHierarchy).ToArray();
 
@@ -197,9 +186,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
-        public bool CompareTag(string t) => tag == t;
-        public static GameObject[] FindGameObjectsWithTag(string t) =>
-            Host.Objects.Where(g => g.tag == t && g.activeInHierarchy).ToArray();
 
         /// <summary>Copies the serialized state: references into the cloned hierarchy point at the copies.</summary>
         internal virtual void CopyFieldsFrom(Component src, Dictionary<Object, Object> map)
@@ -274,17 +260,11 @@ namespace UnityEngine
         internal bool m_live;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) =>
-            Host.StartCoroutine(this, (IEnumerator)Host.Call(this, methodName), methodName);
         public void StopCoroutine(string methodName) { foreach (var c in m_coroutines) if (c.m_methodName == methodName) c.m_done = true; }
-        public void StopCoroutine(Coroutine c) { if (c != null) c.m_done = true; }
         public void StopAllCoroutines() { foreach (var c in m_coroutines) c.m_done = true; }
         public void Invoke(string method, float time) => m_invokes.Add((method, Time.time + time, -1));
         public void InvokeRepeating(string method, float time, float repeat) => m_invokes.Add((method, Time.time + time, repeat));
         public void CancelInvoke(string method) => m_invokes.RemoveAll(i => i.method == method);
-        public void CancelInvoke() => m_invokes.Clear();
-        public bool IsInvoking(string method) => m_invokes.Any(i => i.method == method);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -327,8 +307,6 @@ namespace UnityEngine
             if (list == null) return;
             list.Remove(this); list.Add(this);
         }
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null); }
         internal IEnumerable<Transform> SelfAndDescendants()
         {
             yield return this;
@@ -350,22 +328,14 @@ namespace UnityEngine
             get => m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
             set => m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value);
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var s = lossyScale; var v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void Rotate(float x, float y, float z) => m_localRotation = m_localRotation * Quaternion.Euler(x, y, z);
-        public void LookAt(Vector3 p) => rotation = Quaternion.LookRotation(p - position);
-        public void LookAt(Transform t) => LookAt(t.position);
     }
 
     public class RectTransform : Transform
@@ -384,8 +354,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 }

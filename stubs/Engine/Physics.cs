@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         public int value;
         public static int NameToLayer(string n) => n == "Ignore Raycast" ? 2 : n == "Default" ? 0 : -1;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     public struct RaycastHit
@@ -20,7 +18,6 @@ namespace UnityEngine
         public float distance;
         public Vector3 point;
         public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public class Collision
@@ -81,11 +78,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic;
-        public bool useGravity;
-        public Vector3 velocity;
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 p) => transform.position = p;
         public void MoveRotation(Quaternion q) => transform.rotation = q;
     }
@@ -113,11 +106,9 @@ namespace UnityEngine
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) =>
             Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit, maxDistance, ~0);
 
         public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask) =>
             Colliders(layerMask).Where(c => c.DistanceTo(p) <= radius).ToArray();
-        public static Collider[] OverlapSphere(Vector3 p, float radius) => OverlapSphere(p, radius, ~0);
 
         static bool RayBox(Ray r, Vector3 min, Vector3 max, out float dist)
         {

@@ -11,11 +11,7 @@ namespace GoogleAnalytics
 {
     public static class Client
     {
-        public static readonly List<string> Hits = new List<string>();
-        public static void SendEventHit(string category, string action, string label, long value = -1, bool nonInteraction = false)
-        {
-            lock (Hits) Hits.Add(category + "/" + action + "/" + label + "/" + value);
-        }
+        public static void SendEventHit(string category, string action, string label, long value = -1, bool nonInteraction = false) { }
     }
 }
 
@@ -37,12 +33,10 @@ namespace UnityEngine.Advertisements
     {
         public static bool isSupported => true;
         public static bool isInitialized { get; private set; }
-        public static int Shown { get; private set; }
         public static void Initialize(string gameId) { isInitialized = true; }
         public static bool IsReady(string placement) => isInitialized;
         public static void Show(string placement, ShowOptions options)
         {
-            Shown++;
             if (options != null && options.resultCallback != null) options.resultCallback(isInitialized ? ShowResult.Finished : ShowResult.Failed);
         }
     }
@@ -99,10 +93,9 @@ namespace Utils
         public readonly List<string> Attempts = new List<string>();
         public bool Inited { get; private set; }
         public event Action<bool> OnInitComplite = delegate { };
-        public event Action<string, bool> OnPurchase = delegate { };
         public void Init() { Inited = true; OnInitComplite(true); }
         public string GetPriceStr(string sku) => s_prices.TryGetValue(sku, out var p) ? p : string.Empty;
-        public void TryBuy(string sku) { Attempts.Add(sku); OnPurchase(sku, false); }
+        public void TryBuy(string sku) { Attempts.Add(sku); }
         public void ComplitePurchase(string sku) { }
     }
 }

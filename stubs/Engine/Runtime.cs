@@ -18,8 +18,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = 0.02f;
         public static float fixedDeltaTime { get; internal set; } = 0.02f;
         public static float smoothDeltaTime => deltaTime;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => time;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float dt) { time += dt; deltaTime = dt; frameCount++; }
@@ -27,22 +25,16 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
     public static class Application
     {
         public static int targetFrameRate = -1;
         public static string version = "1.0";
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static string persistentDataPath => Path.GetTempPath();
-        /// <summary>Every address handed to OpenURL, in order; nothing is opened.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
         public static string loadedLevelName => Host.ActiveScene;
         public static void LoadLevel(string name) => Host.LoadScene(name);
         public static void Quit() => Host.QuitRequested = true;
-        public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public static class PlayerPrefs
@@ -69,13 +61,10 @@ namespace UnityEngine
             }
         }
         public static void DeleteAll() => s_values.Clear();
-        public static void DeleteKey(string key) => s_values.Remove(key);
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static int GetInt(string key, int def = 0) => s_values.TryGetValue(key, out var v) && v is int i ? i : def;
-        public static float GetFloat(string key, float def = 0) => s_values.TryGetValue(key, out var v) && v is float f ? f : def;
         public static string GetString(string key, string def = "") => s_values.TryGetValue(key, out var v) && v is string s ? s : def;
         public static void SetInt(string key, int v) => s_values[key] = v;
-        public static void SetFloat(string key, float v) => s_values[key] = v;
         public static void SetString(string key, string v) => s_values[key] = v;
         public static void Save()
         {
@@ -92,7 +81,6 @@ namespace UnityEngine
         public static bool Echo;
         static void Add(string s) { lock (Lines) Lines.Add(s); if (Echo) Console.WriteLine(s); }
         public static void Log(object message) => Add(Convert.ToString(message));
-        public static void LogWarning(object message) => Add("Warning: " + message);
         public static void LogError(object message) => Add("Error: " + message);
         public static void LogException(Exception e) => Add("Exception: " + e);
     }
@@ -103,14 +91,9 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_next = new HashSet<KeyCode>();
         static readonly HashSet<int> s_buttons = new HashSet<int>();
-        public static Vector3 mousePosition;
-        /// <summary>Presses a key for the next frame, as a player would.</summary>
-        public static void PressKey(KeyCode k) => s_next.Add(k);
-        public static void SetMouseButton(int b, bool down) { if (down) s_buttons.Add(b); else s_buttons.Remove(b); }
         internal static void NextFrame() { s_down.Clear(); s_down.UnionWith(s_next); s_next.Clear(); }
         public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
         public static bool GetMouseButton(int b) => s_buttons.Contains(b);
-        public static bool GetMouseButtonDown(int b) => s_buttons.Contains(b);
     }
 
     public static class SystemInfo
@@ -144,7 +127,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1 : 0;
     }
 
     public static class Resources
@@ -174,7 +156,6 @@ namespace UnityEngine
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task m_task;
-        public string url { get; }
         public string text { get; private set; } = "";
         public string error { get; private set; }
         public bool isDone => m_task.IsCompleted;
@@ -184,7 +165,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             System.Threading.Interlocked.Increment(ref Pending);
             m_task = Task.Run(async () =>
             {
@@ -250,9 +230,7 @@ namespace UnityEngine
         readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
         public Material() { }
         public Material(Material m) { foreach (var kv in m.m_colors) m_colors[kv.Key] = kv.Value; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string n, Color c) => m_colors[n] = c;
-        public Color GetColor(string n) => m_colors.TryGetValue(n, out var c) ? c : Color.white;
         public Vector2 GetTextureOffset(string n) => m_offsets.TryGetValue(n, out var v) ? v : Vector2.zero;
         public void SetTextureOffset(string n, Vector2 v) => m_offsets[n] = v;
     }
@@ -264,7 +242,6 @@ namespace UnityEngine
         /// <summary>No picture is drawn: a renderer counts as seen while it is enabled and its object is active.</summary>
         public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Material material { get => m_materials[0]; set => m_materials[0] = value; }
-        public Material sharedMaterial { get => m_materials[0]; set => m_materials[0] = value; }
         public Material[] materials { get => m_materials; set => m_materials = value; }
         internal override void CopyFieldsFrom(Component src, Dictionary<Object, Object> map)
         {
@@ -290,9 +267,7 @@ namespace UnityEngine
         readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();
         public void SetTrigger(string n) => m_triggers.Add(n);
         public void ResetTrigger(string n) => m_triggers.Remove(n);
-        public bool GetTrigger(string n) => m_triggers.Contains(n);
         public void SetInteger(string n, int v) => m_ints[n] = v;
-        public int GetInteger(string n) => m_ints.TryGetValue(n, out var v) ? v : 0;
     }
 
     public class Canvas : Behaviour { }
@@ -324,7 +299,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { name = Host.ActiveScene };
-        public static void LoadScene(string name) => Host.LoadScene(name);
     }
 }
 

@@ -30,8 +30,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T>> m_calls = new List<UnityAction<T>>();
         public void AddListener(UnityAction<T> a) => m_calls.Add(a);
-        public void RemoveListener(UnityAction<T> a) => m_calls.Remove(a);
-        public void RemoveAllListeners() => m_calls.Clear();
         public void Invoke(T v) { foreach (var c in m_calls.ToArray()) c(v); }
         internal override void CopyFrom(UnityEventBase src, Func<Delegate, Delegate> map) { foreach (var c in ((UnityEvent<T>)src).m_calls) m_calls.Add((UnityAction<T>)map(c)); }
     }
@@ -50,7 +48,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
         public override string ToString() => text;
     }
 

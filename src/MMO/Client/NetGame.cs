@@ -31,8 +31,6 @@ namespace MMO.Client.Unity
         public int RespawnDelay { get; private set; }
         public IEnumerable<Item> Items { get { return m_items.Values; } }
 
-        public Action<Item, string> OnItemAdded;
-
         public bool Connect()
         {
             m_peer = new Peer(this, ConnectionProtocol.Udp, true);
@@ -121,8 +119,6 @@ namespace MMO.Client.Unity
             item.Position = ToVector((float[])t["pos"]);
             item.Rotation = (float)t["rot"];
             m_items[id] = item;
-            if (OnItemAdded != null)
-                OnItemAdded(item, kind);
             var props = new Dictionary<string, object>();
             foreach (DictionaryEntry kv in (Hashtable)t["props"])
                 props[(string)kv.Key] = kv.Value;

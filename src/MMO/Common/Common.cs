@@ -7,9 +7,7 @@ namespace MMO.Common
     public enum EOpRet
     {
         eOR_OK = 0,
-        Success = eOR_OK,
-        eOR_Fault = 1,
-        eOR_Disconnected = 2
+        Success = eOR_OK
     }
 
     /// <summary>What an operation's callback receives: the operation with its parsed reply.</summary>

@@ -11,8 +11,6 @@ namespace MMO.Common.Utils
     {
         readonly Hashtable m_values;
 
-        public Table() : this(new Hashtable()) { }
-
         public Table(Hashtable values)
         {
             m_values = values ?? new Hashtable();
@@ -25,8 +23,6 @@ namespace MMO.Common.Utils
         }
 
         public bool Has(string key) { return m_values.ContainsKey(key); }
-
-        public Hashtable Values { get { return m_values; } }
     }
 
     public static class StringExtensions

@@ -13,14 +13,11 @@ namespace UI.Arsenal
 
         TankView m_view;
 
-        public int ShownVehicleId { get; private set; }
-
         public void ShowTank(int vehicleId)
         {
             HideTank();
             m_view = Factory.Instance.InstanceTankView(vehicleId, m_stand != null ? m_stand : transform);
             m_view.EnableParticles(false);
-            ShownVehicleId = vehicleId;
         }
 
         public void HideTank()
@@ -28,7 +25,6 @@ namespace UI.Arsenal
             if (m_view != null)
                 EntryPoint.AppEntry.DestroyGameObject(m_view.gameObject);
             m_view = null;
-            ShownVehicleId = -1;
         }
     }
 }

@@ -89,7 +89,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Rc_TryToBuySlot
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.TryToBuySlot) { } }
 
         public static void SendRequest(Rc rc, string setType, Action<IOperationHandler, EOpRet> callback)
@@ -100,7 +100,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Rc_TryToChangeSlot
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.TryToChangeSlot) { } }
 
         public static void SendRequest(Rc rc, int vehicleId, int slot, Action<IOperationHandler, EOpRet> callback)
@@ -180,7 +180,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Rc_TryAddFriend
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.TryAddFriend) { } }
 
         public static void SendRequest(Rc rc, int accountId, Action<IOperationHandler, EOpRet> callback)
@@ -191,7 +191,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Rc_RemoveFriend
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.RemoveFriend) { } }
 
         public static void SendRequest(Rc rc, int accountId, Action<IOperationHandler, EOpRet> callback)
@@ -219,7 +219,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Sv_TryToChangeVehicle
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.TryToChangeVehicle) { } }
 
         public static void SendRequest(NetGame game, int vehicleId, Action<IOperationHandler, EOpRet> callback)
@@ -230,7 +230,7 @@ namespace MMO.Client.Unity.Operations
 
     public static class Cl2Sv_TryToRespawn
     {
-        public class Reply { public bool m_bSuccess; }
+        public class Reply { }
         public class Handler : OperationHandler<Reply> { public Handler() : base(EOpCode.TryToRespawn) { } }
 
         public static void SendRequest(NetGame game, Action<IOperationHandler, EOpRet> callback)

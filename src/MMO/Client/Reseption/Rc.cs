@@ -28,7 +28,6 @@ namespace MMO.Client.Unity.Reseption
     {
         void OnConnect();
         void OnDisconnect(StatusCode returnCode);
-        void OnLogining(int iAccountId, string strToken);
     }
 
     public class Rc : OperationClient
