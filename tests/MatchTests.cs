@@ -118,7 +118,7 @@ namespace Tests
             Assert.True(Play.Shows("PlayerMarker") && Play.Shows("EnemyMarker") && Play.Shows("BaseMarker"));
             Die();
             Assert.Contains("progress [bar] 0\n", Play.Screen());
-            Assert.Matches("killer \"NPC.NAME.1\"\\s+target \"Tanker\"", Play.Screen());
+            Assert.Matches("killer \"Новичок\"\\s+target \"Tanker\"", Play.Screen());
             Play.Do("click Scores");
             Assert.Matches("myTeamList\\s+TeamRow\\s+name \"Tanker\"\\s+kills \"0\"\\s+death \"1\"", Play.Screen());
         }

@@ -98,9 +98,18 @@ namespace MMO.Client.Unity
                     }
                     break;
                 case EEventCode.Kill:
-                    m_game.FireKill((string)t["killer"], (string)t["target"]);
+                    m_game.FireKill(LocalizedName((string)t["killer"]), LocalizedName((string)t["target"]));
                     break;
             }
+        }
+
+        /// <summary>A name as the name plates show it: the match item of that name localizes it, a name with no item stays as it is.</summary>
+        string LocalizedName(string name)
+        {
+            foreach (var i in m_items.Values)
+                if (i.Name == name)
+                    return m_game.LocalizeString(i.Name, i.IsAi);
+            return name;
         }
 
         void Add(Hashtable t)
