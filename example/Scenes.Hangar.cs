@@ -30,6 +30,9 @@ namespace Example
             hangar.m_upgradeController = BuildArsenal(hangar);
             Wiring.Fill(hangar, 2);
             BuildBalances(screen);
+            Wiring.Button(screen.m_playerName.transform.parent, "ChangeName", screen.OnOpenChangeNameDlg);
+            Wiring.Button(screen.m_changeNameDlg, "CloseChangeName", screen.OnCloseChangeNameDlg);
+            Wiring.Button(screen.m_header, "Achievements", screen.OnPressShowAchievements);
             BuildSlots(hangar.m_slots);
             Name(hangar.m_changeSlotButton, "Vehicles", hangar.OnChangeSlotsButton);
             Name(hangar.m_backButton, "Back", hangar.Back);

@@ -75,6 +75,18 @@ namespace Example
             Wiring.Button(screen.m_input, "Login", screen.OnPressLoginFromPassword);
             Wiring.Button(screen.m_input, "CloseLogin", screen.OnPressCloseLoginFromPassword);
             Wiring.Button(screen.m_startState, "Options", screen.ShowOptionsDlg);
+            Wiring.Button(screen.m_startState, "Facebook", screen.OnOpenFB);
+            Wiring.Button(screen.m_startState, "VK", screen.OnOpenVK);
+            Wiring.Button(screen.m_startState, "Twitter", screen.OnOpenTW);
+            Wiring.Button(screen.m_startState, "Instagram", screen.OnOpenInstagram);
+            Wiring.Button(screen.m_startState, "Everyplay", screen.OnOpenEveryPlay);
+            // The code names no registration view: the scene's own panel, shown and hidden by its buttons beside the handlers.
+            var registration = Wiring.Child(screen.transform, "registration");
+            Wiring.Button(screen.m_input, "Register", screen.OnPressOpenRegistration).onClick.AddListener(() => registration.SetActive(true));
+            Wiring.Button(registration.transform, "CloseRegistration", screen.OnPressCloseRegistration).onClick.AddListener(() => registration.SetActive(false));
+            registration.SetActive(false);
+            Wiring.Label(screen.m_internetConnectionError, "InternetErrorText", "No internet connection");
+            Wiring.Button(screen.m_internetConnectionError, "CloseInternetError", screen.OnCloseInternetError);
             Wiring.Button(screen.m_connectingState, "Cancel", screen.OnPressCancelLogin);
             screen.m_messageText.transform.SetParent(screen.m_message, false);
             Wiring.Button(screen.m_message, "CloseMessage", screen.OnPressCloseMessage);

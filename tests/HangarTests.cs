@@ -20,7 +20,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HangarShowsBalancesLevelAndExperience()
+        public void HangarShowsBalancesLevelExperienceAndTheChangeNameDialog()
         {
             Login("Ace", 42, 7, 1500);
             var screen = Play.Screen();
@@ -29,6 +29,10 @@ namespace Tests
             Assert.Contains("levelName \"2\"", screen);
             Assert.Contains("xpValue \"1500 / 2500\"", screen);
             Assert.True(Play.Shows("Tank2"));
+            Play.Do("click ChangeName");
+            Assert.True(Play.Shows("changeNameDlg"));
+            Play.Do("click CloseChangeName", "click Achievements");
+            Assert.False(Play.Shows("changeNameDlg"));
         }
 
         [Fact]

@@ -20,6 +20,31 @@ namespace Tests
         }
 
         [Fact]
+        public void LinksRegistrationAndTheInternetErrorAreReachable()
+        {
+            Play.Start();
+            Play.Do("click Facebook", "click VK", "click Twitter", "click Instagram", "click Everyplay");
+            var lines = string.Join("\n", Debug.Lines);
+            foreach (var url in new[] { "www.facebook.com/examplegame/", "vk.com/examplegame", "twitter.com/ExampleGame", "www.instagram.com/examplegame/", "everyplay.com/example-game/home" })
+                Assert.Contains("OpenURL https://" + url, lines);
+
+            Play.Do("click ShowLogin", "click Register");
+            Assert.True(Play.Shows("registration") && !Play.Shows("Login"));
+            Play.Do("click CloseRegistration");
+            Assert.True(Play.Shows("Login") && !Play.Shows("registration"));
+
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                Play.Do("click CloseLogin", "click Play");
+                Assert.True(Play.Shows("InternetErrorText"), Play.Screen());
+                Play.Do("click CloseInternetError");
+                Assert.False(Play.Shows("InternetErrorText"));
+            }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+
+        [Fact]
         public void SavedLoginAndBackendMessageAreShown()
         {
             Play.Servers();
