@@ -121,6 +121,14 @@ namespace Tests
             Assert.Matches("killer \"Новичок\"\\s+target \"Tanker\"", Play.Screen());
             Play.Do("click Scores");
             Assert.Matches("myTeamList\\s+TeamRow\\s+name \"Tanker\"\\s+kills \"0\"\\s+death \"1\"", Play.Screen());
+            // Shown again while the hide still fades: the board comes back fully.
+            var scores = Object.FindObjectOfType<UI.TeamListDlg>();
+            Play.Do("wait 0.5");
+            scores.Show(false);
+            Play.Do("wait 0.2");
+            scores.Show(true);
+            Play.Do("wait 1");
+            Assert.True(scores.gameObject.activeSelf && scores.m_group.alpha == 1f, scores.m_group.alpha.ToString());
         }
 
         [Fact]

@@ -50,6 +50,10 @@ namespace Tests
             int golds = Login(300).Golds;
             Play.Do("click DailyRewards", "click showTooltipButton");
             Assert.Contains("position \"", Play.Screen());
+            // After its show time the tooltip fades out from full opacity.
+            var tooltip = UnityEngine.Object.FindObjectOfType<UI.Tooltip.Tooltip>();
+            Assert.True(Play.Until(() => tooltip.m_canvasGroup.alpha < 1f));
+            Assert.True(tooltip.m_canvasGroup.alpha > 0.5f, tooltip.m_canvasGroup.alpha.ToString());
             Play.Do("click GetGift");
             Assert.True(Play.Until(() => tanker.Golds == golds + 10 && Play.Shows("RewardTooltip") && !Play.Shows("GetGift")), Play.Screen());
             Assert.Contains("count \"10\"", Play.Screen());

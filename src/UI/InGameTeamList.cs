@@ -154,7 +154,8 @@ namespace UI
 				this.gameObject.SetActive(true);
 
 			// When hiding, the object stays active until the fade-out coroutine finishes and
-			// deactivates it.
+			// deactivates it. A fade still running the other way is stopped first.
+			StopAllCoroutines();
 			StartCoroutine(AnimateShow(bShow));
 		}
 

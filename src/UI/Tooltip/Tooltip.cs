@@ -115,7 +115,7 @@ namespace UI.Tooltip
 
 			while(time > 0f)
 			{
-				m_canvasGroup.alpha = Mathf.SmoothStep(m_hideTimeSeconds, 0f, time / m_hideTimeSeconds);
+				m_canvasGroup.alpha = Mathf.SmoothStep(0f, 1f, time / m_hideTimeSeconds);
 				time -= Time.smoothDeltaTime;
 				time = Mathf.Clamp(time, 0f, m_hideTimeSeconds);
 				yield return null;
