@@ -1,6 +1,6 @@
 /*
  * Blinks a UI button by swapping its Image sprite with m_animSprite every 0.5 s, starting again
- * each time the object is enabled. The sprite present at that moment is used as the default.
+ * each time the object is enabled. The sprite present the first time is kept as the default.
  */
 using System.Collections;
 using UnityEngine;
@@ -11,6 +11,7 @@ namespace UI
     public class AnimateBtn : MonoBehaviour
     {
         public Sprite m_animSprite;
+        private Sprite m_defSprite;
 
         void OnEnable()
         {
@@ -20,7 +21,9 @@ namespace UI
         IEnumerator StartAnimateBtn()
         {
             var image = GetComponent<Image>();
-            var def = image.sprite;
+            if (m_defSprite == null)
+                m_defSprite = image.sprite;
+            var def = m_defSprite;
 
             while (true)
             {

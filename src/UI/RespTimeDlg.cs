@@ -109,11 +109,11 @@ namespace UI
             });
 
             // The button stays disabled until the server answers the change request, and the
-            // callback re-enables it whatever the result.
+            // callback re-enables it, whatever the result, if there is money enough.
             m_respawnButton.interactable = false;
             MMO.Client.Unity.Operations.Cl2Sv_TryToChangeVehicle.SendRequest(Core.Game.Instance.NetGame, HangarController.CurrentVehicleId, (IOperationHandler handler, EOpRet ret) =>
             {
-                m_respawnButton.interactable = true;
+                m_respawnButton.interactable = HasEnoughtMoney;
             });
         }
 

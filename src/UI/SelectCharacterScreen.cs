@@ -395,7 +395,7 @@ namespace UI
             iCurrent = iCurrent >= iEnd ? iEnd : iCurrent;
 
             m_xpValue.text = iCurrent + " / " + iEnd;
-            m_xpFill.fillAmount = (float) (iCurrent - iBegin) / (iEnd - iBegin);
+            m_xpFill.fillAmount = iEnd > iBegin ? (float) (iCurrent - iBegin) / (iEnd - iBegin) : 1f;
             m_levelName.text = StaticDb.Instance.levelup[idx].name;
         }
 

@@ -223,6 +223,7 @@ namespace UI
                 m_errorGc.gameObject.SetActive(true);
             else if (s_error == EError.PG_DISCONNECT)
                 m_errorPg.gameObject.SetActive(true);
+            s_error = EError.NO_ERROR;
 
             m_login.text = PlayerPrefs.GetString("login_v2", string.Empty);
             if (m_savePassword.isOn)
@@ -309,9 +310,9 @@ namespace UI
                 RcClient.Instance.Settings.ServerAddress = serverAddress;
                 PlayerPrefs.SetString(GameSettings.PlayerPrefs_Region, serverAddress);
                 PlayerPrefs.Save();
-                m_determinateIp = true;
             }
 
+            m_determinateIp = true;
             www.Dispose();
         }
 
@@ -468,6 +469,8 @@ namespace UI
                     StartCoroutine(WaitingBilingDelay());
                     m_bWaitBiling = true;
                 }
+
+                Cl2Rc_GetDailyBonus.SendRequest(RcClient.Instance.Rc, null);
             }
             else
             {
@@ -489,8 +492,6 @@ namespace UI
                     m_loginFauled.gameObject.SetActive(true);
                 }
             }
-
-            Cl2Rc_GetDailyBonus.SendRequest(RcClient.Instance.Rc, null);
         }
 
         void Update()

@@ -278,9 +278,9 @@ namespace UI
 
         public void ShowProcess()
         {
-            // FindObjectOfType skips inactive objects, so after HideProcess this lookup returns
-            // null and a fresh prefab instance is added.
-            var processView = FindObjectOfType<ProcessView>();
+            // The lookup takes inactive objects too, so the view hidden by HideProcess is shown
+            // again and a prefab instance is added only the first time.
+            var processView = Canvas.GetComponentInChildren<ProcessView>(true);
 
             if (processView != null)
             {

@@ -144,6 +144,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() =>
             transform.SelfAndDescendants().Where(t => t.gameObject.activeInHierarchy).Select(t => t.gameObject.GetComponent<T>()).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>() => transform.SelfAndDescendants().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive) => includeInactive ? GetComponentsInChildren<T>().FirstOrDefault() : GetComponentInChildren<T>();
 
         public static GameObject[] FindGameObjectsWithTag(string t) =>
             Host.Objects.Where(g => g.tag == t && g.activeInHierarchy).ToArray();
@@ -185,6 +186,7 @@ namespace UnityEngine
         public Component GetComponent(Type t) => m_gameObject.GetComponent(t);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
 
         /// <summary>Copies the serialized state: references into the cloned hierarchy point at the copies.</summary>

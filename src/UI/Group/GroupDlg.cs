@@ -72,6 +72,7 @@ namespace UI.Group
 
         void DeleteGroup(Rc2Cl_ChangeGroupState state)
         {
+            StopAllCoroutines();
             m_canvasGroup.interactable = false;
             m_canvasGroup.alpha = 0f;
         }

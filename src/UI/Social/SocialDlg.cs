@@ -36,6 +36,7 @@ namespace UI.Social
             if (m_findFrienInput.text.Length < 3)
             {
                 m_findFriendNameError.gameObject.SetActive(true);
+                return;
             }
 
             Cl2Rc_FindFriend.SendRequest(RcClient.Instance.Rc, m_findFrienInput.text, OnResiveUserNames);
@@ -83,7 +84,10 @@ namespace UI.Social
         private void OnResiveShowUserInfo(IOperationHandler handler, EOpRet eRet)
         {
             if (eRet != EOpRet.eOR_OK)
+            {
+                m_userInfoDlg.gameObject.SetActive(false);
                 return;
+            }
 
             Cl2Rc_GetUserInfo.Handler oper = handler as Cl2Rc_GetUserInfo.Handler;
             if (oper == null)
