@@ -60,6 +60,7 @@ namespace Tests
             Play.Do("click ChangeVehicle", "click Respawn");
             Assert.True(Play.Until(() => Play.Shows("Tank3") && !Play.Shows("RespTimeDlg")), Play.Screen());
             Assert.Equal(3, Server("my").VehicleId);
+            Assert.Single(Player.GetComponents<BoxCollider>());
         }
 
         [Fact]
@@ -68,6 +69,35 @@ namespace Tests
             Enter();
             Assert.True(Play.Until(() => Server("npc").Moving), "idle");
             Assert.True(Play.Until(() => Server("my").Hp < 300 && !Server("npc").Moving), Play.Screen());
+
+            // On a hill it still sees the tank below and keeps hitting it until it is dead.
+            Enter();
+            var npc = Object.FindObjectOfType<ForeignPlayer>();
+            npc.Item.Teleport(new Vector3(0, 5, 35), 180);
+            Assert.True(Play.Until(() => Server("npc").Moving), "idle");
+            Assert.True(Play.Until(() => npc.CurrentState == NpcStates.Attack && !Server("npc").Moving), Play.Screen());
+            bool idle = false;
+            Assert.True(Play.Until(() => (idle |= npc.CurrentState == NpcStates.Idle) || Server("my").Hp == 0), Play.Screen());
+            Assert.False(idle);
+
+            // Of several tanks it aims at the nearest one it can see: the one on a hill, not a farther
+            // one, nor the ally that hides a nearer one.
+            Enter();
+            Tank(1, 10, 3, 25);
+            Tank(1, -10, 0.25f, 20);
+            Tank(2, 3, 0.25f, 33);
+            Tank(1, 6, 0.25f, 31);
+            Assert.True(Play.Until(() => System.Math.Abs(Server("npc").Rot - 135) < 1), Server("npc").Rot.ToString());
+        }
+
+        static void Tank(int team, float x, float y, float z)
+        {
+            var item = new MMO.Client.Unity.Items.ForeignItem(Core.Game.Instance.NetGame, 100 + (int)x, "Tank", false) { Position = new Vector3(x, y, z) };
+            item.Property["team"] = team;
+            var view = new GameObject("Tank").AddComponent<ForeignPlayer>();
+            view.tag = "Player";
+            view.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+            view.AttachTo(item);
         }
 
         [Fact]

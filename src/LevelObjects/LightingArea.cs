@@ -31,7 +31,9 @@ namespace LevelObjects
 
         void OnDisable()
         {
-
+            if (m_bActive)
+                RenderSettings.ambientGroundColor = m_startColor;
+            m_bActive = false;
         }
 
         IEnumerator FillNewColor(Color c, bool bActive)

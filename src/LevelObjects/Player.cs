@@ -196,9 +196,8 @@ namespace LevelObjects
         }
 
         /// <summary>
-        /// Handles a full property set. It rebuilds the vehicle if vehicleId is present, then,
-        /// because of the else-if chain, applies only the first present of team, move_speed or
-        /// damage_mult, and always refreshes hp.
+        /// Handles a full property set. It rebuilds the vehicle if vehicleId is present, then
+        /// applies each of team, move_speed and damage_mult that is present, and always refreshes hp.
         /// </summary>
         void Item_SetProperty(MMO.Client.Unity.Item item)
         {
@@ -220,11 +219,11 @@ namespace LevelObjects
             {
                 Item_PropertyChanged(item, "team", item.Property["team"]);
             }
-            else if (item.Property.ContainsKey("move_speed"))
+            if (item.Property.ContainsKey("move_speed"))
             {
                 MoveSpeed = CalculateVelocity();
             }
-            else if (item.Property.ContainsKey("damage_mult"))
+            if (item.Property.ContainsKey("damage_mult"))
             {
                 var mult = Item.Property["damage_mult"] as int?;
                 DamageMult = (float)mult.Value / 100;
@@ -250,7 +249,9 @@ namespace LevelObjects
             // Rest position of the cannon, which AnimateCannon returns to after each recoil.
             m_vCannonStartLocalPos = m_view.m_cannon.localPosition;
 
-            var c = gameObject.AddComponent<BoxCollider>();
+            var c = GetComponent<BoxCollider>();
+            if (c == null)
+                c = gameObject.AddComponent<BoxCollider>();
             var b = m_view.GetComponent<BoxCollider>();
             c.center = b.center;
             c.size = b.size;
@@ -668,7 +669,7 @@ namespace LevelObjects
                     Vector3 vFix = m_vSpeed;
                     // The velocity sent carries its ground-plane z component in y as well as in z.
                     vFix.y = vFix.z;
-                    Item.RequestMove(transform.position + transform.position.normalized, vFix, m_bNetMove);
+                    Item.RequestMove(transform.position + vGlobalMoveDir, vFix, m_bNetMove);
                 }
             }
 

@@ -76,6 +76,7 @@ namespace Npc
                     if (!CanAttack())
                     {
                         m_stateMachine.ChangeState((byte)NpcStates.Idle);
+                        break;
                     }
 
                     // m_keepingAim goes from 0 to 10 over ten attack ticks. On the eleventh tick,
@@ -103,7 +104,7 @@ namespace Npc
                 return false;
 
             Vector3 direction = m_stateMachine.m_target.position - Owner.transform.position;
-            direction.y = m_stateMachine.m_target.position.y;
+            direction.y = m_stateMachine.m_target.position.y - Owner.transform.position.y;
             direction = direction.normalized;
 
             Ray ray = new Ray(Owner.transform.position, direction);

@@ -158,7 +158,7 @@ namespace Npc
                     Owner.transform.position.z);
                 Vector3 direction = collider.transform.position - Owner.transform.position;
 
-                direction.y = Owner.transform.position.y;
+                direction.y = 0;
 
                 if (collider.tag == "Base")
                 {
@@ -214,11 +214,10 @@ namespace Npc
                 return false;
             }
 
-            // Later candidates whose ray hits a Player-tagged collider are compared by squared
-            // length with the first visible tank. When one is shorter, the collider the ray hit
-            // becomes the choice. For example, a first visible tank 30 units away gives
-            // minMagnitude 900, and a later one with a computed squared length under 900 replaces
-            // it.
+            // Later candidates whose ray first hits their own Player-tagged collider are compared
+            // by squared distance with the nearest visible tank so far, and a shorter one becomes
+            // the choice. For example, a first visible tank 30 units away gives minMagnitude 900,
+            // and a later visible one under 900 replaces it and lowers minMagnitude.
             Collider aim = m_aims[nearestAimIndex];
             float minMagnitude = (aim.transform.position - Owner.transform.position).sqrMagnitude;
             for (int i = nearestAimIndex + 1; i < m_aims.Count; i++)
@@ -229,17 +228,20 @@ namespace Npc
                     Owner.transform.position.z);
                 Vector3 direction = collider.transform.position - Owner.transform.position;
 
-                direction.y = collider.transform.position.y;
-                float magnitude = direction.sqrMagnitude;
+                direction.y = 0;
+                float magnitude = (collider.transform.position - Owner.transform.position).sqrMagnitude;
 
                 Ray ray = new Ray(position, direction.normalized);
 
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit, NpcStateMachine.s_radiusView, NpcStateMachine.s_ignoreLayer) &&
-                    hit.collider.tag == "Player")
+                    hit.collider.tag == "Player" && hit.collider.gameObject == collider.gameObject)
                 {
                     if (magnitude < minMagnitude)
-                        aim = hit.collider;
+                    {
+                        aim = collider;
+                        minMagnitude = magnitude;
+                    }
                 }
             }
 
