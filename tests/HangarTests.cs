@@ -22,7 +22,9 @@ namespace Tests
         [Fact]
         public void HangarShowsBalancesLevelExperienceAndTheChangeNameDialog()
         {
-            Login("Ace", 42, 7, 1500);
+            var achievements = UM_GameServiceManager.Instance.Achievements;
+            achievements.Clear();
+            var a = Login("Ace", 42, 7, 1500);
             var screen = Play.Screen();
             Assert.Contains("Golds \"42\"", screen);
             Assert.Contains("Money \"7\"", screen);
@@ -33,6 +35,13 @@ namespace Tests
             Assert.True(Play.Shows("changeNameDlg"));
             Play.Do("click CloseChangeName", "click Achievements");
             Assert.False(Play.Shows("changeNameDlg"));
+            // The best collector owns every vehicle.
+            Assert.DoesNotContain("best_kollekcioned", achievements);
+            foreach (var id in StaticDb.Instance.vehicle.Keys)
+                if (id != 2) a.Items.Add(new[] { 900 + (int)id, (int)id, 0, 0, 0, 0 });
+            Play.Start();
+            Play.Do("click ShowLogin", "type login Ace", "type password Ace", "click Login", "until MainHangar");
+            Assert.Contains("best_kollekcioned", achievements);
         }
 
         [Fact]
@@ -49,6 +58,14 @@ namespace Tests
             Assert.Contains("needCount \" / 200\"", Play.Screen());
             Assert.Equal(2, a.Slots.Count);
             Assert.Equal(100, a.Money);
+
+            // A slot filled elsewhere comes with the bought one: the former buy card shows only the vehicle.
+            var b = Login("Buyer2", 0, 300);
+            b.Items.Add(new[] { 999, 3, 0, 0, 0, 0 });
+            b.Slots.Add(3);
+            Play.Do("click BuySlot");
+            Assert.True(Play.Until(() => Play.Screen().Contains("name \"Hunter\"")), Play.Screen());
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Play.Screen(), "BuySlot"));
         }
 
         [Fact]
@@ -68,6 +85,14 @@ namespace Tests
             Assert.Contains("rpHpValueAdd \"+150\"", Play.Screen());
             Play.Do("click ModalWindow", "click 5-6");
             Assert.True(Play.Until(() => Play.Screen().Contains("lockedNameText \"Colossus\"")), Play.Screen());
+
+            // A purchase the server refuses hides the waiting indicator and leaves the card open.
+            var b = Login("Refused", 200, 0);
+            b.Golds = 100;
+            Play.Do("click Vehicles");
+            Assert.True(Play.Until(() => Play.Shows("Hunter")), Play.Screen());
+            Play.Do("click Hunter", "click Buy");
+            Assert.True(Play.Until(() => Play.Screen().Contains("Golds \"100\"") && !Play.Shows("Process") && Play.Shows("Buy")), Play.Screen());
         }
 
         [Fact]
@@ -93,6 +118,9 @@ namespace Tests
             // The server's account state resets the countdown to its own clock: let the move offer's state come first.
             Play.Do("wait 3", "click Upgrade");
             Assert.Contains("startPrice \"10\"", Play.Screen());
+            // Reopened, the arsenal handles an upgrade's start once.
+            Play.Do("click Back", "click Upgrade", "click Armor");
+            Assert.Single(Object.FindObjectOfType<UI.Arsenal.UpgradeInfoView>().onUpgradeStart.GetInvocationList());
             Play.Do("click StartUpgrade", "wait 2");
             Assert.Contains("progressTime \"00:58\"", Play.Screen());
             Assert.Contains("timer \"00:58\"", Play.Screen());

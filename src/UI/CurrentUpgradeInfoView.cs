@@ -32,6 +32,8 @@ namespace UI
             m_timeLeft.text = TimeUtils.Time2Str(timeLeft);
 
             m_modalWindow = window;
+            // The countdown of an earlier Show call stops first.
+            StopAllCoroutines();
             StartCoroutine(Countdown(timeLeft));
 
             // Clearing first keeps callbacks from earlier Show calls from also firing.

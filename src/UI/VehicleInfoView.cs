@@ -172,13 +172,13 @@ namespace UI
              {
                  var response = handler as MMO.Client.Unity.Operations.TryBuyVehicle.Handler;
 
-                 // Only a successful response records the analytics event, hides the indicator and
-                 // closes the window.
+                 // Any reply hides the indicator; only a successful one records the analytics event
+                 // and closes the window.
+                 UIManager.Instance().HideProcess();
                  if (response.Response.m_bSuccess)
                  {
                      GoogleAnalytics.Client.SendEventHit("BuyTank", m_data.name.Value, string.Empty, -1, false);
 
-                     UIManager.Instance().HideProcess();
                      UIManager.Instance().CloseCurrentModalWindow();
                  }
              });

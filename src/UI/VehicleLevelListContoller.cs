@@ -271,8 +271,9 @@ namespace UI
                 m_vehicleContainer.ClearContainer();
 
                 // Waiting a frame after clearing lets the old cards go before the new ones are
-                // added.
+                // added; clearing again drops the cards of a selection that filled meanwhile.
                 yield return null;
+                m_vehicleContainer.ClearContainer();
 
                 // FillContainer creates one card per vehicle from the prefab and calls this
                 // callback with the vehicle, its view and its position.

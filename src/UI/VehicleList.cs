@@ -8,6 +8,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UI.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -40,8 +41,9 @@ namespace UI
 			m_startGroupBtn.gameObject.SetActive(false);
 			m_ready.gameObject.SetActive(false);
 
-			int iActiveVehiclesCount = 0;
-			int iFullVehiclesCount = 0;
+			// The vehicles of the static data that the player owns, of all of them.
+			int iActiveVehiclesCount = StaticDb.Instance.vehicle.Values.Count(v => Reseption.RcClient.Instance.Rc.Items.Exists(i => i.vehicle_id.Value == v.id.Value));
+			int iFullVehiclesCount = StaticDb.Instance.vehicle.Count;
 
 			float fWidth = 0f;
 			// The saved id defaults to 2, and any stored value below 2 is raised to 2.
@@ -183,13 +185,16 @@ namespace UI
 			}
 
 			// When the nearest element changes, the list's audio plays and the previous element is
-			// deselected.
+			// deselected; the nearest element is the selected one.
 			if (m_currentSelected != closest)
 			if (m_currentSelected!=null)
 			{
 				m_audio.Play();
 				m_currentSelected.SetSelected(false);
 			}
+			m_currentSelected = closest;
+			if (closest != null)
+				closest.SetSelected(true);
 
 			UpdateGroup();
 

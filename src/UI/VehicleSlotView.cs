@@ -71,6 +71,7 @@ namespace UI
             }
 
             m_emptyContent.gameObject.SetActive(false);
+            m_buyContent.gameObject.SetActive(false);
             m_vehicleContent.parent.gameObject.SetActive(true);
 
             // The previous short view is removed before a new one is added, so repeated calls

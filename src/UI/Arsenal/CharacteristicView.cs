@@ -102,7 +102,8 @@ namespace UI.Arsenal
 
         /// <summary>
         /// Resets the bar to 0, then eases it toward finalValue with SmoothStep over m_fillTime
-        /// (0.33 s), advancing by Time.smoothDeltaTime each frame until that time is used up.
+        /// (0.33 s), advancing by Time.smoothDeltaTime each frame until that time is used up, then
+        /// sets finalValue.
         /// </summary>
         IEnumerator FillAnimation(Image progressImage, float finalValue)
         {
@@ -115,6 +116,7 @@ namespace UI.Arsenal
                 m_time += Time.smoothDeltaTime;
                 yield return null;
             }
+            progressImage.fillAmount = finalValue;
         }
 
         private string GetText(EUpgradeType upgradeType, int currentValue)

@@ -167,7 +167,7 @@ namespace UI.Arsenal
 
             // The label shows the level the next upgrade reaches. For example, a stored 2 that is
             // not max shows 3, while at max the stored level is shown unchanged.
-            int level = Mathf.Abs(m_iCurrLevel + (isMax ? 0 : 1));
+            int level = Mathf.Abs(m_iCurrLevel) + (isMax ? 0 : 1);
             m_level.text = LocalizedText.GetText("LABLE.LEVEL") + " " + level;
 
             StaticData.vehicle_upgrades u = CurrentUpgrade;

@@ -60,7 +60,7 @@ namespace UI.Arsenal
             UpdateNavigation();
 
             m_upgradeInfoView.gameObject.SetActive(true);
-            // Both handlers are removed in OnDestroy.
+            // Both handlers are removed in OnDisable.
             m_upgradeInfoView.onUpgradeStart += OnUpgradeStart;
             m_upgradeInfoView.onUpgradeComplite += OnUpgradeComplite;
 
@@ -88,7 +88,7 @@ namespace UI.Arsenal
             CheckAdditiveUpgrade(m_upgradeInfoView.UpgradeType);
         }
 
-        void OnDestroy()
+        void OnDisable()
         {
             m_upgradeInfoView.onUpgradeStart -= OnUpgradeStart;
             m_upgradeInfoView.onUpgradeComplite -= OnUpgradeComplite;

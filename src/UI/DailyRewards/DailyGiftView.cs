@@ -71,7 +71,8 @@ namespace UI.DailyRewards
 		    Description = LocalizedText.GetText(description);
 		    Position = position;
             // The click handler reads this view's stored properties, so it shows the values from
-            // the latest FillData call.
+            // the latest FillData call; the handler of an earlier call is removed first.
+            m_showTooltipButton.onClick.RemoveAllListeners();
             m_showTooltipButton.onClick.AddListener(() => {
                 dlg.m_Tooltip.gameObject.SetActive(true);
                 var tooltip = dlg.m_Tooltip.FillTooltip<DailyGiftTooltip>(m_tooltipPrefab);
