@@ -118,8 +118,8 @@ namespace Tests
             // The server's account state resets the countdown to its own clock: let the move offer's state come first.
             Play.Do("wait 3", "click Upgrade");
             Assert.Contains("startPrice \"10\"", Play.Screen());
-            // Reopened, the arsenal handles an upgrade's start once.
-            Play.Do("click Back", "click Upgrade", "click Armor");
+            // Reopened, the arsenal shows the start again and handles an upgrade's start once.
+            Play.Do("click Back", "click Upgrade");
             Assert.Single(Object.FindObjectOfType<UI.Arsenal.UpgradeInfoView>().onUpgradeStart.GetInvocationList());
             Play.Do("click StartUpgrade", "wait 2");
             Assert.Contains("progressTime \"00:58\"", Play.Screen());

@@ -148,7 +148,7 @@ namespace UI
 
 		public	void ChangeSlot()
 		{
-			m_vehicleChanger.ShowTank (CurrentVehicleId);
+			SelectVehicle ();
 			m_slots.UpdateSlots ();
 		}
 	}

@@ -92,6 +92,8 @@ namespace UI.Arsenal
         {
             m_upgradeInfoView.onUpgradeStart -= OnUpgradeStart;
             m_upgradeInfoView.onUpgradeComplite -= OnUpgradeComplite;
+            // Hidden again, so that showing it in OnEnable clears its panels before Select fills them.
+            m_upgradeInfoView.gameObject.SetActive(false);
         }
 
         void ChangeTank(int vehicleId)
