@@ -21,13 +21,13 @@ namespace LevelObjects
         /// </summary>
         public float HpProgress { get; private set; }
         /// <summary>
-        /// The raw move_speed is stored in aiy and the getter triples it, so a move_speed of 4
+        /// The raw move_speed is stored in m_fMoveSpeed and the getter triples it, so a move_speed of 4
         /// gives 12 units per second of rigidbody motion.
         /// </summary>
         public float MoveSpeed
         {
-            get { return aiy * 3; }
-            private set { aiy = value; }
+            get { return m_fMoveSpeed * 3; }
+            private set { m_fMoveSpeed = value; }
         }
 
         /// <summary>
@@ -464,7 +464,7 @@ namespace LevelObjects
         /// <summary>
         /// Backing store for MoveSpeed, holding the unscaled move_speed.
         /// </summary>
-        float aiy;
+        float m_fMoveSpeed;
 
         void UpdateMoveView()
         {

@@ -233,8 +233,8 @@ namespace UI
 			// manager unsubscribed in non-hangar scenes.
 			Reseption.RcClient.Instance.Rc.OnFihishUpgrade -= CheckForUpgrades;
 
-			var level3 = SceneManager.GetActiveScene();
-			if (level3.name != "SelectCharacter" && level3.name != "Hangar" && level3.name != "MainHangar")
+			var activeScene = SceneManager.GetActiveScene();
+			if (activeScene.name != "SelectCharacter" && activeScene.name != "Hangar" && activeScene.name != "MainHangar")
 				return;
 
 			m_canvas = FindObjectOfType<Canvas>();

@@ -103,15 +103,15 @@ namespace UI
         void CheckForPrice()
         {
             // True when any owned item with a vehicle id refers to this vehicle.
-            var len = Reseption.RcClient.Instance.Rc.Items.Where(item => !item.vehicle_id.IsNull).Any(item => item.vehicle_id.Value == m_data.id.Value);
-            if (len)
+            var bOwned = Reseption.RcClient.Instance.Rc.Items.Where(item => !item.vehicle_id.IsNull).Any(item => item.vehicle_id.Value == m_data.id.Value);
+            if (bOwned)
             {
                 // VehicleSlots holds vehicle ids; a vehicle already in a slot shows neither
                 // button.
-                var vehicleSlot = Reseption.RcClient.Instance.Rc.VehicleSlots.Any(vehicleSlot1 => vehicleSlot1 == m_data.id.Value);
+                var bInSlot = Reseption.RcClient.Instance.Rc.VehicleSlots.Any(vehicleSlot => vehicleSlot == m_data.id.Value);
 
                 m_priceButton.gameObject.SetActive(false);
-                m_loadButton.gameObject.SetActive(!vehicleSlot);
+                m_loadButton.gameObject.SetActive(!bInSlot);
             }
             else
             {

@@ -95,8 +95,8 @@ namespace UI
                 // The larger price decides the currency shown. For example, gold 300 and money 0
                 // shows the coins icon and "300", while gold 0 and money 500 shows the money icon
                 // and "500"; equal prices take the money branch.
-                bool isMoney = m_data.gold_price.Value > m_data.money_price.Value;
-                if (isMoney)
+                bool isCoins = m_data.gold_price.Value > m_data.money_price.Value;
+                if (isCoins)
                 {
                     m_coinsIcon.gameObject.SetActive(true);
                     m_moneyIcon.gameObject.SetActive(false);

@@ -22,7 +22,7 @@ using UI.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 
-using UbObject = UnityEngine.Object;
+using UnityObject = UnityEngine.Object;
 
 namespace UI
 {
@@ -157,7 +157,7 @@ namespace UI
             int index = 0;
             foreach (var tabName in Groups)
             {
-                var tabObj = UbObject.Instantiate(m_tabPrefab);
+                var tabObj = UnityObject.Instantiate(m_tabPrefab);
                 tabObj.transform.SetParent(m_tabsContainer, false);
 
                 m_tabs[index] = tabObj.gameObject.GetComponent<Button>();
