@@ -153,7 +153,7 @@ namespace LevelObjects
                 }
                 // A fresh laser is made for each vehicle, since the previous one belonged to the
                 // replaced model's cannon.
-                m_playerLaser = GameObject.Instantiate(m_laserPrefab) as Transform;
+                m_playerLaser = GameObject.Instantiate(m_laserPrefab);
                 m_playerLaser.parent = m_view.m_cannon;
                 m_playerLaser.localPosition = Vector3.zero;
                 m_playerLaser.localRotation = Quaternion.identity;
@@ -210,7 +210,7 @@ namespace LevelObjects
                 {
                     EntryPoint.AppEntry.DestroyGameObject(m_playerLaser.gameObject);
                 }
-                m_playerLaser = GameObject.Instantiate(m_laserPrefab) as Transform;
+                m_playerLaser = GameObject.Instantiate(m_laserPrefab);
                 m_playerLaser.parent = m_view.m_cannon;
                 m_playerLaser.localPosition = Vector3.zero;
                 m_playerLaser.localRotation = Quaternion.identity;

@@ -44,11 +44,11 @@ namespace Rules
         {
             if (m_bVisibleIfEnamy)
             {
-                gameObject.SetActive(Game.Instance.Rules.LocalPlayer.Item.Team != (int)m_iTeamId);
+                gameObject.SetActive(Game.Instance.Rules.LocalPlayer.Item.Team != m_iTeamId);
             }
             else if(m_bVisibleIfFriend)
             {
-                gameObject.SetActive(Game.Instance.Rules.LocalPlayer.Item.Team == (int)m_iTeamId);
+                gameObject.SetActive(Game.Instance.Rules.LocalPlayer.Item.Team == m_iTeamId);
             }
         }
     }

@@ -143,7 +143,7 @@ namespace UI
 		public void OnConnectPlayer(MMO.Client.Unity.Item item)
 		{
 			// The row is not parented here; its own handlers move it under one of the two lists.
-			var element = (InGameTeamListElement)Instantiate(m_elementPref);
+			var element = Instantiate(m_elementPref);
 			element.Init(item, m_myTeamList, m_enamyTeamList);
 		}
 

@@ -69,7 +69,7 @@ namespace UI
 
 					if (m_dialogKeeper == null)
 					{
-						var keeper = (GameObject)Instantiate(m_modalKeeper);
+						var keeper = Instantiate(m_modalKeeper);
 						keeper.transform.SetParent(Canvas.transform, false);
 						m_dialogKeeper = keeper.transform;
 					}
@@ -130,7 +130,7 @@ namespace UI
 			modalWindow.SetupDefaults();
 			modalWindowRefCallback(modalWindow);
 
-			GameObject content = (GameObject)Instantiate(contentPrefab);
+			GameObject content = Instantiate(contentPrefab);
 			content.transform.SetParent(modalWindow.m_contentContainer, false);
 			modalWindow.m_okayButton.gameObject.SetActive(false);
 			modalWindow.m_noButton.gameObject.SetActive(false);
@@ -145,7 +145,7 @@ namespace UI
 			ModalWindow modalWindow = AllocateModalWindow();
 			modalWindow.SetupDefaults();
 
-			GameObject content = (GameObject)Instantiate(contentPrefab);
+			GameObject content = Instantiate(contentPrefab);
 			content.transform.SetParent(modalWindow.m_contentContainer, false);
 			modalWindow.m_header.text = header;
 			modalWindow.m_okayButton.GetComponentInChildren<Text>().text = okayText;
@@ -192,7 +192,7 @@ namespace UI
 				return avaliableWndow;
 			}
 
-			GameObject modalBase = (GameObject)Instantiate(m_modalWindowPrefab);
+			GameObject modalBase = Instantiate(m_modalWindowPrefab);
 			modalBase.transform.SetParent(DialogKeeper, false);
 			return modalBase.GetComponent<ModalWindow>();
 		}
@@ -289,7 +289,7 @@ namespace UI
                 return;
             }
 
-            var keeper = (GameObject)Instantiate(m_proccessPrefab);
+            var keeper = Instantiate(m_proccessPrefab);
             keeper.transform.SetParent(Canvas.transform, false);
             keeper.transform.SetAsLastSibling();
         }

@@ -36,7 +36,7 @@ namespace UI.MiniMap
 
                 // The tile type's numeric value indexes m_arPrefabs, so prefab order follows the
                 // enum.
-                tileInfo.m_element = Instantiate(m_arPrefabs[(int)tile.m_eType]) as RectTransform;
+                tileInfo.m_element = Instantiate(m_arPrefabs[(int)tile.m_eType]);
                 tileInfo.m_element.SetParent(m_layers[tile.m_iLayerId], false);
                 tileInfo.m_element.transform.localScale = Vector3.one;
                 if( tileInfo.m_element.GetComponent<Image>() != null)

@@ -57,15 +57,14 @@ namespace UI.Social
             {
                 foreach (var id in oper.Response.m_arNames.Keys)
                 {
-                    string name = oper.Response.m_arNames[id] as string;
+                    string name = oper.Response.m_arNames[id];
 
                     // create item
                     FindFriendItem item = Instantiate<FindFriendItem>(m_findFriendItemPref);
                     item.transform.SetParent(m_findFriendList, false);
                     item.m_name.text = name;
-                    item.AccId = (int)id;
-                    Button component = item.GetComponent<Button>();
-                    component.onClick.AddListener(() =>
+                    item.AccId = id;
+                    item.GetComponent<Button>().onClick.AddListener(() =>
                         {
                             OnPressSelectFindItem(item.AccId);
                         });
@@ -93,7 +92,7 @@ namespace UI.Social
             if (oper == null)
                 return;
 
-            m_userInfoDlg.Online = (bool)oper.Response.m_online;
+            m_userInfoDlg.Online = oper.Response.m_online;
             m_userInfoDlg.SetWait(false);
             m_userInfoDlg.m_name.text = oper.Response.m_name;
             m_userInfoDlg.m_online.text = oper.Response.m_online.ToString();

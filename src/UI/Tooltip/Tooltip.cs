@@ -130,7 +130,7 @@ namespace UI.Tooltip
 			// content is parented.
 			m_contentContainer.ClearContainer();
 
-			var content = (GameObject)Instantiate(contentPrefab);
+			var content = Instantiate(contentPrefab);
 			content.transform.SetParent(m_contentContainer, false);
 
 			return content;
