@@ -1,7 +1,7 @@
 // The scenes the scripts load by name, built in code with the scripts' own components: the
 // start screen ("Start"), the hangar ("MainHangar"), the matchmaking wait ("Lobby") and the
-// level the reception server names. Only what a job reads or presses is set by hand; the rest
-// comes from Wiring.Fill.
+// level the reception server names. Only what a command or test reads or presses is set by
+// hand; the rest comes from Wiring.Fill.
 using Core;
 using EntryPoint;
 using UI;

@@ -1,6 +1,6 @@
 // Builds scene objects the way the engine's editor would have saved them: every unassigned public
 // field of an engine object type gets a new object of that type, recursively up to a depth, and
-// small helpers make the named buttons, texts and prefabs a scene's jobs use.
+// small helpers make the named buttons, texts and prefabs a scene uses.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -13,8 +13,7 @@ namespace Example
     {
         public static GameObject Child(Transform parent, string name)
         {
-            var go = new GameObject(name, parent);
-            return go;
+            return new GameObject(name, parent);
         }
 
         public static T Add<T>(Transform parent, string name, int depth = 3) where T : Component

@@ -39,7 +39,6 @@ namespace LevelObjects
         IEnumerator FillNewColor(Color c, bool bActive)
         {
             yield return null;
-            bool bCurrActive = bActive;
             float fStartTime = Time.time;
             var start = RenderSettings.ambientGroundColor;
             while (true)

@@ -43,7 +43,7 @@ namespace UI
 		void OnEnable()
 		{
 			var level = Core.Game.Instance.Xp2LevelName(Xp);
-			m_accountName.text =  Name + " " + string.Format(LocalizedText.GetText("MIGRATION.LEVEL"), level); ;
+			m_accountName.text =  Name + " " + string.Format(LocalizedText.GetText("MIGRATION.LEVEL"), level);
 			m_coinsCount.text = Coins.ToString();
 			m_moneyCount.text = Money.ToString();
 			m_vehicleCount.text = Vehicles.ToString();

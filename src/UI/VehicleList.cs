@@ -45,7 +45,6 @@ namespace UI
 			int iActiveVehiclesCount = StaticDb.Instance.vehicle.Values.Count(v => Reseption.RcClient.Instance.Rc.Items.Exists(i => i.vehicle_id.Value == v.id.Value));
 			int iFullVehiclesCount = StaticDb.Instance.vehicle.Count;
 
-			float fWidth = 0f;
 			// The saved id defaults to 2, and any stored value below 2 is raised to 2.
 			int iSelectedId = PlayerPrefs.GetInt("selected", 2);
 			if (iSelectedId < 2)
@@ -54,10 +53,6 @@ namespace UI
 			m_root.SelectedVehicle = iSelectedId;
 
 			VehicleListElement selected = null;
-
-			var db = StaticDb.Instance;
-
-			int iOldLevel = 0;
 
 			if (iActiveVehiclesCount >= 10)
 			{

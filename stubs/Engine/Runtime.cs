@@ -136,7 +136,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() => Host.Objects.SelectMany(g => g.GetComponents<T>()).ToArray();
     }
 
-    /// <summary>A GET request to the address, answered in the background; isDone turns true when it ends.</summary>
     /// <summary>Stand-in for name resolution: the program's start points the hosts that the scripts name
     /// ("host" or "host:port") at an address of this machine ("127.0.0.1" or "127.0.0.1:port").</summary>
     public static class HostMap
@@ -152,6 +151,7 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>A GET request to the address, answered in the background; isDone turns true when it ends.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };

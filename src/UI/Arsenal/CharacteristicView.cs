@@ -95,9 +95,7 @@ namespace UI.Arsenal
         /// </summary>
         private float CalcUpgradeFill(EUpgradeType upgradeType, int currentValue)
         {
-            var rc = Rc.Instance;
-
-            return rc.UpgradeManager.CalcPercentageOfCharacteristic(upgradeType, currentValue);
+            return Rc.Instance.UpgradeManager.CalcPercentageOfCharacteristic(upgradeType, currentValue);
         }
 
         /// <summary>

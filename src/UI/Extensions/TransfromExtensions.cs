@@ -88,8 +88,7 @@ namespace UI.Extensions
         {
             for (var i = 0; i < transform.childCount; i++)
             {
-                var bl = callback(transform.GetChild(i).GetComponent<T>());
-                if(bl) break;
+                if(callback(transform.GetChild(i).GetComponent<T>())) break;
             }
 
             return transform;
