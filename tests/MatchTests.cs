@@ -88,7 +88,16 @@ namespace Tests
             Tank(2, 3, 0.25f, 33);
             Tank(1, 6, 0.25f, 31);
             Assert.True(Play.Until(() => System.Math.Abs(Server("npc").Rot - 135) < 1), Server("npc").Rot.ToString());
+
+            // A tank that has turned and driven off the line to the base is still chosen when it looks again.
+            Enter();
+            npc = Object.FindObjectOfType<ForeignPlayer>();
+            Play.Do("touch MoveStick 1 0", "wait 0.5", "touch MoveStick 0 0");
+            Assert.True(Play.Until(() => npc.CurrentState == NpcStates.Looking), Play.Screen());
+            Assert.True(Play.Until(() => npc.CurrentState == NpcStates.Attack && System.Math.Abs(Server("npc").Rot - Bearing(Server("npc").Pos, Server("my").Pos)) < 1), Server("npc").Rot.ToString());
         }
+
+        static double Bearing(float[] from, float[] to) => System.Math.Atan2(to[0] - from[0], to[2] - from[2]) * 180 / System.Math.PI;
 
         static void Tank(int team, float x, float y, float z)
         {

@@ -71,7 +71,7 @@ namespace LevelObjects
             view.m_bulletSpawn = Child("BulletSpawn", view.m_cannon);
             view.m_bulletSpawn.localPosition = new Vector3(0f, 0f, 2f);
             var box = root.AddComponent<BoxCollider>();
-            box.center = new Vector3(0f, 0.75f, 0f);
+            box.center = new Vector3(0f, 0.5f, 0f);
             box.size = new Vector3(2f, 1.5f, 3f);
             root.transform.localPosition = Vector3.zero;
             return view;
